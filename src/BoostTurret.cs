@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using TDCore;
+
+public class BoostTurret : BoostBase
+{
+    
+}

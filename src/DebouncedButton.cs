@@ -1,0 +1,27 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+[AddComponentMenu("UI/DebouncedButton", 30)]
+public class DebouncedButton : Button
+{
+    public float debounce = 2f;
+
+    private bool busy = false;
+
+    public override void OnPointerClick(PointerEventData eventData)
+    {
+        if (busy) return;
+
+        base.OnPointerClick(eventData);
+        busy = true;
+        StartCoroutine(BusyCoroutine());
+    }
+
+    IEnumerator BusyCoroutine()
+    {
+        yield return new WaitForSeconds(debounce);
+        busy = false;
+    }
+}

@@ -1,0 +1,5 @@
+using TDCore;
+
+public class ShipsTowerPlace : TowerPlace
+{
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+public class SimpleAuthAgent : SocialAuthAgent
+{
+    public SimpleAuthAgent() : base()
+    {
+    }
+
+    public override void Authorize()
+    {
+        Debug.Log(Name + ": auth");
+        State = AuthState.Connecting;
+        Social.localUser.Authenticate((bool success) =>
+        {
+            Debug.Log(Name + ": authorized " + success);
+            if (success)
+            {
+                State = AuthState.Authorized;
+                Debug.LogFormat(Name + ": user {0}, {1}", ((IUserProfile)Social.localUser).userName, ((IUserProfile)Social.localUser).id);
+            }
+            else
+            {
+                State = AuthState.AuthError;
+            }
+        });
+    }
+
+    public override Credential GetCredential()
+    {
+        if (!Social.localUser.authenticated)
+        {
+            return null;
+        }
+        return new Credential(
+            FirebaseConstants.EmailFromID(((IUserProfile)Social.localUser).id),
+            FirebaseConstants.PasswordFromID(((IUserProfile)Social.localUser).id));
+    }
+}

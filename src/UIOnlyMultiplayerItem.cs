@@ -1,0 +1,10 @@
+using TDCore;
+using UnityEngine;
+
+public class UIOnlyMultiplayerItem : MonoBehaviour {
+
+	void Awake()
+    {
+        gameObject.SetActive(!BattleManager.currentLevel.IsSingleplayer);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIOpenLink : MonoBehaviour
+{
+    public void OpenLink(string url)
+    {
+        Application.OpenURL(url);
+    }
+}
