@@ -18,6 +18,7 @@ public class FadingParticles : DelayedRemove
     public float fadingTime = 0;
     public bool stopEmmission = false;
     public bool forceFading = false;
+    public GameObject linkedGameObject;
 
     private ParticleSystem[] particleSystems;
     private bool _isFading = false;

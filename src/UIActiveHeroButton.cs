@@ -9,6 +9,7 @@ public class UIActiveHeroButton : UICooldownButton
     public Slider healthSlider;
     public Image healthSliderValueImage;
     CameraPan battleCameraPan;
+    GameObject _hero;
 
     public void Build(GameObject hero, HeroesInfo.HeroInfo info)
     {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using TDCore;
-using TDCore.TowersInfo;
 using UnityEngine;
 
 public partial class UIItemsFocus : MonoBehaviour

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using TDCore;
-using TDCore.Abilities;
-using TDCore.TowersInfo;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -168,7 +166,7 @@ public class UILevelInfo : MonoBehaviour
         {
             return;
         }
-        var res = LevelsInfo.GetLevelReward(_level, BattleManager.Outcome.Win);
+        var res = LevelsInfo.GetLevelReward(_level, BattleManager.Outcome.Win, GameResource.Id.Soft);
         if (VIPManager.Instance)
         {
             res.amount = Mathf.RoundToInt(res.amount * VIPManager.RewardRatio);

@@ -8,6 +8,7 @@ public class UITowerMenuButton : UIAnimatedAppearance
     public Button button;
     public Image icon;
     public Text price;
+    public GameObject checkIcon;
 
     public Color priceColorNotInteractable = Color.gray;
     Color priceColorInteractable;

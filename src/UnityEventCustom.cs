@@ -22,6 +22,9 @@ public class UnityEventVector2 : UnityEvent<Vector2>
 public class UnityEventTransform : UnityEvent<Transform>
 {
 }
+public class UnityEventGameObject : UnityEvent<GameObject>
+{
+}
 public class UnityEventComponent : UnityEvent<Component>
 {
 }

@@ -9,7 +9,7 @@ using UnityEngine.Audio;
 namespace TDCore
 {
     [AddComponentMenu("TDCore/AudioController")]
-    public class AudioController : TDCore.Singleton<AudioController>
+    public class AudioController : Singleton<AudioController>
     {
         [Flags]
         public enum Mode { None=0, Sound=1, Music=2, All=Sound|Music }

@@ -7,6 +7,7 @@ namespace TDCore
     {
         [SyncVar(hook = "SetRocketTarget")] public NetworkInstanceId rocketTarget;
         RocketFly rocketFly;
+        public NetworkInstanceId NetworkrocketTarget { get { return rocketTarget; } set { SetRocketTarget(value); rocketTarget = value; } }
 
         protected override void Awake()
         {

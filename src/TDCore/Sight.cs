@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Inspiration;
+using static TDCore.Inspiration;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -6,6 +6,10 @@ namespace TDCore
 	[AddComponentMenu("TDCore/Unit/Spawn")]
 	public class Spawn : Damage
 	{
+		public GameObject spawnPrefab;
+		[SerializeField] protected Vector3 spawnAxis = new Vector3(1f, 0f, 1f);
+		protected GameObject _lastSpawn;
+		protected GameObject[] spawned;
 		[SerializeField]
 		protected List<Transform> _shotPoints;
 

@@ -20,6 +20,7 @@ namespace TDCore
 
 		[Tooltip("unique mark added to spawned name to detect near")]
 		public string mark = "@spawned";
+		private List<Vector3> _spawnCenters;
 
 		public SpawnNearPath()
 		{

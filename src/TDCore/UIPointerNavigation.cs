@@ -5,7 +5,6 @@
  * OnDestroy. It does nothing unless the linked selectable reports Selected.
  */
 using UnityEngine;
-using TDEngine;
 
 namespace TDCore
 {

@@ -8,7 +8,6 @@
  */
 using UnityEngine;
 using System.Collections;
-using TDEngine;
 
 namespace TDCore
 {

@@ -1,0 +1,109 @@
+// The start: plays the Unity player's part. Registers the scenes (built in code), loads the first one,
+// runs frames and reads the player's commands from standard input.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class Program
+    {
+        public const float FrameTime = 0.02f;
+
+        public static int Main(string[] args)
+        {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            Console.OutputEncoding = Encoding.UTF8;
+            Scenes.Register();
+            string first = args.Length > 0 ? args[0] : "Map";
+            if (UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(first) == null) return 1;
+            Run(0.1f);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (!Command(line.Trim())) break;
+                Console.Out.Flush();
+            }
+            Engine.Quit();
+            Console.Out.Flush();
+            return 0;
+        }
+
+        /// <summary>Runs frames for that many seconds (unscaled, so a paused game still runs its frames).</summary>
+        public static void Run(float seconds)
+        {
+            for (float t = 0; t < seconds - 1e-4f; t += FrameTime) Step();
+        }
+
+        static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
+        static double s_Simulated;
+
+        /// <summary>One frame; frames keep pace with the wall clock, as on a device (the code reads DateTime.Now too).</summary>
+        public static void Step()
+        {
+            Engine.Frame(FrameTime);
+            s_Simulated += FrameTime;
+            var ahead = s_Simulated - s_Clock.Elapsed.TotalSeconds;
+            if (ahead > 0.001) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+        }
+
+        static bool Command(string line)
+        {
+            var a = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (a.Length == 0) return true;
+            Console.WriteLine("> " + line);
+            Func<int, float> f = i => float.Parse(a[i], CultureInfo.InvariantCulture);
+            switch (a[0])
+            {
+                case "quit": return false;
+                case "wait": Run(f(1)); break;
+                case "screen": Console.Write(Screen()); break;
+                case "click": Click(line.Substring(line.IndexOf(' ') + 1).Trim()); break;
+                case "tap": Pointer.Tap(new Vector3(f(1), 0, f(2))); break;
+                case "drag": Pointer.Drag(new Vector3(f(1), 0, f(2)), new Vector3(f(3), 0, f(4))); break;
+                case "online":
+                    Application.internetReachability = a[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                    Run(FrameTime);
+                    break;
+                case "key": Pointer.Key((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); break;
+                default: Console.WriteLine("Unknown command: " + a[0]); break;
+            }
+            return true;
+        }
+
+        static void Click(string name)
+        {
+            var target = Engine.FindObjects(typeof(Selectable), false).Cast<Selectable>()
+                .Where(s => s.name == name && (s is Button || s is Toggle)).ToList();
+            var sel = target.FirstOrDefault(s => s.isActiveAndEnabled);
+            if (sel == null) { Console.WriteLine("click: no active button or toggle named " + name); return; }
+            if (!sel.IsInteractable()) { Console.WriteLine("click: " + name + " is not interactable"); return; }
+            Pointer.PressUI(sel);
+        }
+
+        /// <summary>The active UI, in hierarchy order.</summary>
+        public static string Screen()
+        {
+            var sb = new StringBuilder();
+            foreach (var scene in UnityEngine.Scenes.s_Loaded.Concat(new[] { UnityEngine.Scenes.s_DontDestroy }).ToList())
+                foreach (var root in scene.roots.ToList())
+                    foreach (var go in Engine.Subtree(root.gameObject))
+                    {
+                        if (!go.activeInHierarchy) continue;
+                        foreach (var c in go.GetComponents<Behaviour>())
+                        {
+                            if (!c.enabled) continue;
+                            if (c is Text t) sb.AppendLine(go.name + ": " + t.text);
+                            else if (c is Toggle tg) sb.AppendLine(go.name + " [toggle" + (tg.IsInteractable() ? "" : " disabled") + (tg.isOn ? " on" : " off") + "]");
+                            else if (c is Button b) sb.AppendLine(go.name + " [button" + (b.IsInteractable() ? "" : " disabled") + "]");
+                            else if (c is Slider s) sb.AppendLine(go.name + " [slider " + s.value.ToString("0.##", CultureInfo.InvariantCulture) + "]");
+                        }
+                    }
+            return sb.ToString();
+        }
+    }
+}
