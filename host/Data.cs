@@ -53,6 +53,7 @@ namespace Host
         });
 
         public static readonly AudioMixer Mixer = new AudioMixer { name = "Mixer" };
+        public static readonly AudioMixerSnapshot[] Snapshots = System.Array.ConvertAll(new[] { "All", "Sound", "Music", "None" }, n => new AudioMixerSnapshot { name = n });
         public static readonly AudioSource AudioSourcePrefab = Prefab("AudioSource", go => go.Add<AudioSource>(s => s.playOnAwake = false)).GetComponent<AudioSource>();
 
         public static readonly Localization Phrases = Asset<Localization>("Localization", l => l.phrasesFilePath = "Phrases");

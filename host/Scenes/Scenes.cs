@@ -13,15 +13,29 @@ namespace Host
         public static void Register()
         {
             Add("Map", Map);
+            RegisterBattle();
+            RegisterMeta();
+            RegisterPvp();
+            RegisterRest();
         }
 
-        static void Add(string name, Action build)
+        // Each area adds its scenes and its part of the Map in its own file.
+        static partial void RegisterBattle();
+        static partial void RegisterMeta();
+        static partial void RegisterPvp();
+        static partial void RegisterRest();
+        static partial void MapLevels(Transform canvas);
+        static partial void MapMeta(Transform canvas);
+        static partial void MapOnline(Transform canvas);
+        static partial void MapPvp(Transform canvas);
+
+        internal static void Add(string name, Action build)
         {
             UnityEngine.Scenes.s_Registered.Add(new System.Collections.Generic.KeyValuePair<string, Action>(name, build));
         }
 
         /// <summary>The objects every menu and battle scene holds: camera, event system, canvas.</summary>
-        static Transform Canvas(string cameraName = "Main Camera")
+        internal static Transform Canvas(string cameraName = "Main Camera")
         {
             var cam = Go(cameraName, new Vector3(0, 20, -10));
             cam.tag = "MainCamera";
@@ -33,7 +47,7 @@ namespace Host
             return canvas.transform;
         }
 
-        static void Managers()
+        internal static void Managers()
         {
             Go("SaveManager").Add<SaveManager>();
             Go("ResourcesManager").Add<ResourcesManager>();
@@ -55,6 +69,7 @@ namespace Host
                 a.audioInfoAsset = Data.Audio;
                 a.Set("audioSourcePrefab", Data.AudioSourcePrefab);
                 a.Set("audioMixer", Data.Mixer);
+                a.Set("audioSnapshots", Data.Snapshots);
             });
             Go("DisplayInitializer").Add<DisplayInitializer>(d =>
             {
@@ -63,7 +78,7 @@ namespace Host
             });
         }
 
-        static void Indicator(string id, Transform parent)
+        internal static void Indicator(string id, Transform parent)
         {
             var go = Go(id + "Indicator", parent, true);
             Label(id, go.transform);
@@ -76,9 +91,14 @@ namespace Host
             Managers();
             Go("UIMessageBoxManager").Add<UIMessageBoxManager>(m => m.boxesPivot = canvas);
             canvas.gameObject.Add<AnyButtonSound>(s => s.soundDown = Data.ButtonClip);
+            Go("Music").Add<Audible>(a => { a.audios = new[] { Data.MusicClip }; a.type = Audible.AudioType.Music; a.loop = true; });
             var top = Go("TopBar", canvas, true).transform;
             Indicator("Soft", top);
             Indicator("Energy", top);
+            MapLevels(canvas);
+            MapMeta(canvas);
+            MapOnline(canvas);
+            MapPvp(canvas);
         }
     }
 }

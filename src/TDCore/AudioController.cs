@@ -87,7 +87,7 @@ namespace TDCore
                 else
                     source.time = Mathf.Clamp(source.time, 0, source.clip.length);
                 
-                yield return new WaitWhile(() => BattleManager.Instance == null || BattleManager.Instance.Pause);
+                yield return new WaitWhile(() => BattleManager.Instance != null && BattleManager.Instance.Pause);
 
                 source.Play();
                 if (source.loop)

@@ -32,7 +32,7 @@ namespace UnityEngine
         public bool isPlaying => playing && !pausedByCall;
         public float time { get => m_Time; set => m_Time = m_Clip ? Mathf.Clamp(value, 0, m_Clip.length) : 0; }
 
-        public void Play() { if (!m_Clip || !isActiveAndEnabled) return; if (m_Time >= m_Clip.length) m_Time = 0; playing = true; pausedByCall = false; }
+        public void Play() { if (!m_Clip || !isActiveAndEnabled) return; if (m_Time >= m_Clip.length) m_Time = 0; playing = true; pausedByCall = false; Debug.Log("Audio: playing " + m_Clip.name); }
         public void Stop() { playing = pausedByCall = false; m_Time = 0; }
         public void Pause() { if (playing) pausedByCall = true; }
         public void UnPause() { pausedByCall = false; }
@@ -78,6 +78,7 @@ namespace UnityEngine.Audio
             if (snapshots == null) return;
             for (int i = 0; i < snapshots.Length && weights != null && i < weights.Length; i++)
                 if (snapshots[i] != null) snapshotWeights[snapshots[i].name ?? i.ToString()] = weights[i];
+            Debug.Log("Audio mixer: " + string.Join(", ", System.Linq.Enumerable.Select(snapshotWeights, p => p.Key + "=" + p.Value)));
         }
     }
 

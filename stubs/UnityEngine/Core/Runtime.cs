@@ -102,7 +102,8 @@ namespace UnityEngine
         public static bool isMobilePlatform { get { return true; } }
         public static bool isFocused { get { return true; } }
         public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; } = -1;
+        static int s_FrameRate = -1;
+        public static int targetFrameRate { get { return s_FrameRate; } set { s_FrameRate = value; Debug.Log("Application.targetFrameRate = " + value); } }
         public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }

@@ -16,7 +16,8 @@ namespace UnityEngine
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
         public static float dpi { get; internal set; } = 320f;
-        public static int sleepTimeout = SleepTimeout.SystemSetting;
+        static int s_Sleep = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get { return s_Sleep; } set { s_Sleep = value; Debug.Log("Screen.sleepTimeout = " + value); } }
         public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
         public static bool fullScreen = true;
         public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
