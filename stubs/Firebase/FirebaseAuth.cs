@@ -1,6 +1,11 @@
-// Stand-in for the Firebase Auth SDK (Firebase.Auth): a plain sign-in service with e-mail/password accounts kept in memory per process; fails with a network error when offline.
+// Stand-in for the Firebase Auth SDK (Firebase.Auth): a plain sign-in service with e-mail/password accounts; fails with a network error when offline.
+// The accounts outlive the run, as a real service's do: they are kept in firebase-auth.json in the save folder (persistentDataPath).
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
 
 namespace Firebase.Auth
 {
@@ -31,12 +36,26 @@ namespace Firebase.Auth
         public string DisplayName { get; internal set; } = "";
 
         public FirebaseTask UpdateUserProfileAsync(UserProfile profile) =>
-            StandInNet.Run((int)AuthError.NetworkRequestFailed, () => { if (profile.DisplayName != null) DisplayName = profile.DisplayName; });
+            StandInNet.Run((int)AuthError.NetworkRequestFailed, () => { if (profile.DisplayName != null) DisplayName = profile.DisplayName; FirebaseAuth.Save(); });
     }
 
     public class FirebaseAuth
     {
-        static readonly Dictionary<string, FirebaseUser> accounts = new Dictionary<string, FirebaseUser>(StringComparer.OrdinalIgnoreCase);
+        static string SaveFile => Path.Combine(Application.persistentDataPath, "firebase-auth.json");
+        static readonly Dictionary<string, FirebaseUser> accounts = Load();
+
+        static Dictionary<string, FirebaseUser> Load()
+        {
+            var all = new Dictionary<string, FirebaseUser>(StringComparer.OrdinalIgnoreCase);
+            if (File.Exists(SaveFile))
+                foreach (var p in JObject.Parse(File.ReadAllText(SaveFile)).Properties())
+                    all[p.Name] = new FirebaseUser { Email = p.Name, UserId = (string)p.Value["uid"], password = (string)p.Value["password"], DisplayName = (string)p.Value["name"] };
+            return all;
+        }
+
+        internal static void Save() => File.WriteAllText(SaveFile, new JObject(accounts.Values.Select(u =>
+            new JProperty(u.Email, new JObject { ["uid"] = u.UserId, ["password"] = u.password, ["name"] = u.DisplayName }))).ToString());
+
         public static FirebaseAuth DefaultInstance { get; } = new FirebaseAuth();
         public FirebaseUser CurrentUser { get; private set; }
 
@@ -51,6 +70,7 @@ namespace Firebase.Auth
             foreach (char c in email.ToLowerInvariant()) h = (h ^ c) * 1099511628211UL;
             var user = new FirebaseUser { UserId = "u" + h.ToString("x16"), Email = email, password = password };
             accounts[email] = user;
+            Save();
             return CurrentUser = user;
         });
 

@@ -1,6 +1,8 @@
-// Stand-in for the Firebase Realtime Database SDK (Firebase.Database) and the game's server: one JSON tree in memory per process, queries, ValueChanged events delivered on the main thread once per frame, and the cloud function that keeps leaderboard/ and leaderboardMaxRank.
+// Stand-in for the Firebase Realtime Database SDK (Firebase.Database) and the game's server: one JSON tree, queries, ValueChanged events delivered on the main thread once per frame, and the cloud function that keeps leaderboard/ and leaderboardMaxRank.
+// The tree outlives the run, as a real server's data does: it is kept in firebase-database.json in the save folder (persistentDataPath), and read from there at the first use (a test may place the server's existing data there).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -158,19 +160,10 @@ namespace Firebase.Database
     // and leaderboardMaxRank = N - 1.
     public static class StandInServer
     {
-        // (wins, defeats, draws) -> rating. The host sets it to the project's Formulas.UserRating; if unset, that method
-        // is looked up by reflection in Assembly-CSharp (rating 0 if not found).
+        // (wins, defeats, draws) -> rating. The host sets it to the project's Formulas.UserRating (rating 0 if unset).
         public static Func<int, int, int, int> RatingFormula;
 
-        static int Rate(int w, int d, int dr)
-        {
-            if (RatingFormula == null)
-            {
-                var m = Type.GetType("Formulas, Assembly-CSharp")?.GetMethod("UserRating", new[] { typeof(int), typeof(int), typeof(int) });
-                RatingFormula = m != null ? (Func<int, int, int, int>)Delegate.CreateDelegate(typeof(Func<int, int, int, int>), m) : (a, b, c) => 0;
-            }
-            return RatingFormula(w, d, dr);
-        }
+        static int Rate(int w, int d, int dr) => RatingFormula?.Invoke(w, d, dr) ?? 0;
 
         internal static void Recompute(JObject root)
         {
@@ -195,7 +188,16 @@ namespace Firebase.Database
     internal static class DatabaseStore
     {
         internal const int NetworkError = -24;
-        static readonly JObject root = new JObject();
+        static string SaveFile => Path.Combine(Application.persistentDataPath, "firebase-database.json");
+        static readonly JObject root = Load();
+
+        static JObject Load()
+        {
+            var data = new JObject();
+            if (File.Exists(SaveFile) && Normalize(JToken.Parse(File.ReadAllText(SaveFile))) is JObject o) data = o;
+            StandInServer.Recompute(data);
+            return data;
+        }
 
         sealed class Listener { public Query query; public EventHandler<ValueChangedEventArgs> handler; public string last; public bool queued, removed; }
         static readonly List<Listener> listeners = new List<Listener>();
@@ -248,6 +250,7 @@ namespace Firebase.Database
                 o[path[path.Length - 1]] = value;
             }
             if (path.Length == 0 || path[0] == "users") StandInServer.Recompute(root);
+            File.WriteAllText(SaveFile, root.ToString());
             foreach (var l in listeners) Enqueue(l);
         }
 

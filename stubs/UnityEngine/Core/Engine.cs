@@ -316,11 +316,11 @@ namespace UnityEngine
             Engine.s_BuildingAsset = true;   // no messages until the whole copy is made
             var go = new GameObject(src.name);
             Engine.s_BuildingAsset = prev;
-            if (!prev) { Scenes.AddRoot(go, Engine.s_LoadingScene ?? Scenes.Active); }
             created.Add(go);
             map[src] = go;
             go.tag = src.tag; go.layer = src.layer; go.m_ActiveSelf = src.m_ActiveSelf;
             if (src.transform is RectTransform) go.AddComponent(typeof(RectTransform));
+            if (!prev) { Scenes.AddRoot(go, Engine.s_LoadingScene ?? Scenes.Active); }   // after the RectTransform, which replaces the Transform
             map[src.transform] = go.transform;
             foreach (var c in src.m_Components)
             {

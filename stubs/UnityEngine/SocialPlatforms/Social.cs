@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Social and UnityEngine.SocialPlatforms (ILocalUser, IUserProfile): one plain local user ("Player") whose sign-in succeeds when online and fails when offline.
+// Stand-in for Unity's UnityEngine.Social and UnityEngine.SocialPlatforms (ILocalUser, IUserProfile): one plain local user ("Player") whose sign-in answers after 0.5 s: it succeeds when online and fails when offline.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -21,11 +21,20 @@ namespace UnityEngine.SocialPlatforms
         public string userName => "Player";
         public string id => "g01234567890123456789";
         public bool authenticated { get; internal set; }
+        // The service answers after a moment, as its sign-in does on a device; it fails if the device is offline then.
         public void Authenticate(Action<bool> callback)
         {
-            bool ok = Application.internetReachability != NetworkReachability.NotReachable;
-            if (ok) authenticated = true;
-            callback?.Invoke(ok);
+            float answerAt = Time.unscaledTime + 0.5f;
+            Action answer = null;
+            answer = () =>
+            {
+                if (Time.unscaledTime < answerAt) return;
+                Engine.BeforeUpdate -= answer;
+                bool ok = Application.internetReachability != NetworkReachability.NotReachable;
+                if (ok) authenticated = true;
+                try { callback?.Invoke(ok); } catch (Exception e) { Debug.LogException(e); }
+            };
+            Engine.BeforeUpdate += answer;
         }
     }
 }
