@@ -38,8 +38,6 @@ namespace Host
             };
         }
 
-        public static readonly HeroesInfo Heroes = Asset<HeroesInfo>("HeroesInfo", h => h.heroes = new HeroesInfo.HeroInfo[0]);
-        public static readonly AbilitiesInfo Abilities = Asset<AbilitiesInfo>("AbilitiesInfo", a => a.abilities = new AbilitiesInfo.AbilityInfo[0]);
         public static readonly TowersInfo Towers = Asset<TowersInfo>("TowersInfo", t => t.towers = new TowersInfo.TowerInfo[0]);
 
         // ---- audio ----

@@ -101,6 +101,9 @@ namespace Host
                             else if (c is Toggle tg) sb.AppendLine(go.name + " [toggle" + (tg.IsInteractable() ? "" : " disabled") + (tg.isOn ? " on" : " off") + "]");
                             else if (c is Button b) sb.AppendLine(go.name + " [button" + (b.IsInteractable() ? "" : " disabled") + "]");
                             else if (c is Slider s) sb.AppendLine(go.name + " [slider " + s.value.ToString("0.##", CultureInfo.InvariantCulture) + "]");
+                            else if (c is Image im && im.sprite != null) sb.AppendLine(go.name + " [image " + im.sprite.name + "]");
+                            else if (c is Animator an && go.transform is RectTransform && an.parameterCount > 0)
+                                sb.AppendLine(go.name + " [animator " + string.Join(" ", an.parameters.Select(p => p.name + "=" + (p.type == AnimatorControllerParameterType.Int ? an.GetInteger(p.name).ToString() : an.GetBool(p.name).ToString()))) + "]");
                         }
                     }
             return sb.ToString();

@@ -54,6 +54,7 @@ namespace TDCore
 				else
 				{
 					currentTimer.onChanged.AddListener(OnFuelTimerChanged);
+					currentTimer.onExpired.RemoveListener(OnFuelTimerExpired); // Initialize runs again for the same timer (load, Start, back on Map)
 					currentTimer.onExpired.AddListener(OnFuelTimerExpired);
 					OnChange.Invoke(currentTimer);
 				}

@@ -33,7 +33,7 @@ namespace TDCore
 
 		private void Iterate()
 		{
-            _timers.ForEach(t => t.Iterate());
+            _timers.ToList().ForEach(t => t.Iterate());
             if(_timers.Any(t => t.isExpired))
                 _timers.RemoveAll(t => t.isExpired);
         }

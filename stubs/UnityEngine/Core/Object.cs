@@ -109,6 +109,7 @@ namespace UnityEngine
                 rt.CopyFrom(m_Transform);
                 m_Components[m_Components.IndexOf(m_Transform)] = rt;
                 rt.m_GameObject = this;
+                var roots = Scenes.RootTransforms(this); if (roots.Contains(m_Transform)) roots[roots.IndexOf(m_Transform)] = rt;
                 m_Transform.m_Destroyed = true;
                 m_Transform = rt;
                 return rt;
@@ -228,7 +229,7 @@ namespace UnityEngine
                 if (m_GameObject != null && m_GameObject.activeInHierarchy && !m_GameObject.m_IsAsset) Engine.EnabledChanged(this);
             }
         }
-        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy && m_Awoken; } }
+        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy && m_OnEnableCalled; } }
         [NonSerialized] internal bool m_Awoken, m_Started, m_OnEnableCalled;
     }
 
