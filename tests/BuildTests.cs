@@ -6,6 +6,15 @@ namespace Tests
 {
     public class BuildTests
     {
+        static void SetAmount(Game game, string id, int amount)
+        {
+            var save = JObject.Parse(game.Save);
+            var resources = JObject.Parse((string)save["Resources"]);
+            resources[id]["amount"] = amount;
+            save["Resources"] = resources.ToString();
+            game.Write("slot.save", save.ToString());
+        }
+
         [Fact]
         public void Job1_NewSaveStartsWithDefaultsAndIsBackOnTheNextStart()
         {
@@ -19,12 +28,43 @@ namespace Tests
                 foreach (var boost in new[] { "Turret", "AirStrike", "Mine", "Sabotage" })
                     Assert.Equal(1, (int)resources[boost]["amount"]);
 
-                resources["Soft"]["amount"] = 250;
-                save["Resources"] = resources.ToString();
-                game.Write("slot.save", save.ToString());
+                SetAmount(game, "Soft", 250);
                 screen = Game.After(game.Run("Map", "screen"), "screen");
                 Assert.Contains("Soft: 250", screen);
                 Assert.Equal(250, (int)JObject.Parse((string)JObject.Parse(game.Save)["Resources"])["Soft"]["amount"]);
+            }
+        }
+
+        [Fact]
+        public void Job2_IndicatorsShowTheSavedAmountsAndFollowAChange()
+        {
+            using (var game = new Game())
+            {
+                var output = game.Run("Map", "screen", "click Level1", "click ButtonStart", "screen");
+                Assert.Contains("Energy: 100", Game.After(output, "screen"));
+                Assert.Contains("Energy: 95", Game.After(output, "screen", 2));
+            }
+        }
+
+        [Fact]
+        public void Job19_PhrasesFollowTheSavedLanguage()
+        {
+            using (var game = new Game())
+            {
+                Assert.Contains("AbilityName: Shield", Game.After(game.Run("Map", "click Level1", "screen"), "screen"));
+                game.Write("playerprefs.json", "{\"TDCore_Language\": \"Russian\"}");
+                Assert.Contains("AbilityName: Щит", Game.After(game.Run("Map", "click Level1", "screen"), "screen"));
+            }
+        }
+
+        [Fact]
+        public void Job20_AButtonPressPlaysItsClipUpToItsInstanceLimit()
+        {
+            using (var game = new Game())
+            {
+                var output = game.Run("Map", "click Level1", "click ButtonClose", "click Level1", "wait 1", "click ButtonClose");
+                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(Game.After(output, "click Level1") + Game.After(output, "click ButtonClose") + Game.After(output, "click Level1", 2), "Audio: playing ButtonDown").Count);
+                Assert.Contains("Audio: playing ButtonDown", Game.After(output, "click ButtonClose", 2));
             }
         }
 
