@@ -4,12 +4,22 @@ using UnityEngine;
 
 namespace jalteren.WaterShader
 {
-    /// <summary>The water surface's script: the settings the demos switch (nothing is rendered).</summary>
+    /// <summary>The water surface's script: the settings the demos switch (nothing is rendered; a change is logged, as the water would show it).</summary>
     public class WaterShader : MonoBehaviour
     {
-        public bool reflectSky = true;
-        public LayerMask ReflectLayers = -1;
-        public Texture heightTexture;
+        [SerializeField] bool m_ReflectSky = true;
+        [SerializeField] LayerMask m_ReflectLayers = -1;
+        [SerializeField] Texture m_HeightTexture;
+
+        public bool reflectSky { get => m_ReflectSky; set => Show("reflectSky", ref m_ReflectSky, value, value.ToString()); }
+        public LayerMask ReflectLayers { get => m_ReflectLayers; set => Show("ReflectLayers", ref m_ReflectLayers, value, value.ToString()); }
+        public Texture heightTexture { get => m_HeightTexture; set => Show("heightTexture", ref m_HeightTexture, value, value ? value.name : "none"); }
+
+        void Show<T>(string setting, ref T field, T value, string shown)
+        {
+            if (!Equals(field, value)) Debug.Log("WaterShader " + name + ": " + setting + " = " + shown);
+            field = value;
+        }
     }
 }
 
@@ -43,8 +53,6 @@ namespace jalteren.DepthMap
         public Texture2D HeightTexture { get => heightTexture; set => heightTexture = value; }
 
         void Start() { if (heightTexture == null) Generate(); }
-
-        public Texture2D GetHeightMap() => heightTexture;
 
         public void Generate()
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI (uGUI package): graphics as plain holders; Selectable/Button/Toggle/ToggleGroup/Slider/ScrollRect with real values, events and interactable state.
+// Stand-in for Unity's UnityEngine.UI (uGUI package): graphics as plain holders (a RawImage logs the texture it is given); Selectable/Button/Toggle/ToggleGroup/Slider/ScrollRect with real values, events and interactable state.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -11,7 +11,12 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour { public Color color = Color.white; }
     public abstract class MaskableGraphic : Graphic { }
     public class Text : MaskableGraphic { public string text = ""; public Font font; }
-    public class RawImage : MaskableGraphic { public Texture texture; }
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] Texture m_Texture;
+        /// <summary>The texture shown; a change is logged (there is no screen to show it).</summary>
+        public Texture texture { get => m_Texture; set { if (m_Texture != value) Debug.Log("RawImage " + name + ": " + (value ? value.name : "none")); m_Texture = value; } }
+    }
 
     public class Image : MaskableGraphic
     {
