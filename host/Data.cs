@@ -38,7 +38,7 @@ namespace Host
             };
         }
 
-        public static readonly TowersInfo Towers = Asset<TowersInfo>("TowersInfo", t => t.towers = new TowersInfo.TowerInfo[0]);
+        public static readonly TowersInfo Towers = Asset<TowersInfo>("TowersInfo", t => t.towers = TowerInfos());
 
         // ---- audio ----
         static AudioClip Clip(string name, float seconds) { return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false); }

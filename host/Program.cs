@@ -49,6 +49,7 @@ namespace Host
             s_Simulated += FrameTime;
             var ahead = s_Simulated - s_Clock.Elapsed.TotalSeconds;
             if (ahead > 0.001) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+            else if (ahead < 0) s_Simulated -= ahead; // behind (start-up, a slow frame): no catching up, so `wait N` lasts N seconds of the wall clock too
         }
 
         static bool Command(string line)
@@ -77,9 +78,12 @@ namespace Host
 
         static void Click(string name)
         {
+            // NAME#N: the N-th active one of that name (copies of a prefab share their name).
+            int hash = name.LastIndexOf('#'), n;
+            if (hash <= 0 || !int.TryParse(name.Substring(hash + 1), out n)) n = 1; else name = name.Substring(0, hash);
             var target = Engine.FindObjects(typeof(Selectable), false).Cast<Selectable>()
                 .Where(s => s.name == name && (s is Button || s is Toggle)).ToList();
-            var sel = target.FirstOrDefault(s => s.isActiveAndEnabled);
+            var sel = target.Where(s => s.isActiveAndEnabled).Skip(n - 1).FirstOrDefault();
             if (sel == null) { Console.WriteLine("click: no active button or toggle named " + name); return; }
             if (!sel.IsInteractable()) { Console.WriteLine("click: " + name + " is not interactable"); return; }
             Pointer.PressUI(sel);

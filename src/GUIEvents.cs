@@ -3,9 +3,24 @@
 /// so no parent links or specific dependencies
 /// </summary>
 using TDCore;
+using UnityEngine.SceneManagement;
 
 public class GUIEvents : Singleton<GUIEvents>
 {
+    protected override void Awake()
+    {
+        base.Awake();
+        // The shop is an additive scene, loaded while it is shown.
+        OnToggleShop.AddListener(show =>
+        {
+            if (show != SceneManager.GetSceneByName("Shop").isLoaded)
+            {
+                if (show) SceneManager.LoadSceneAsync("Shop", LoadSceneMode.Additive);
+                else SceneManager.UnloadSceneAsync("Shop");
+            }
+        });
+    }
+
     public readonly UnityEventCustom OnCloseAll = new UnityEventCustom();
 
 

@@ -10,7 +10,7 @@ public class UIAnimatedText : MonoBehaviour
 
     public void SetValue(string value, bool animate)
     {
-        if (text == null) text = GetComponentInChildren<Text>();
+        if (text == null) text = GetComponentInChildren<Text>(true);
         if (text) text.text = value;
         var animator = GetComponent<Animator>();
         if (animate && animator) animator.SetTrigger("change");

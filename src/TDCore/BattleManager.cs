@@ -233,12 +233,13 @@ namespace TDCore {
             if (NetworkController.Instance)
                 NetworkController.Instance.OnDisconnected.AddListener(Quit);
 
-            PlayerController.OnNewInstance.AddListener(_ => TryInitialize());
+            PlayerController.OnNewInstance.AddListener(OnNewPlayer);
             TryInitialize();
             #endregion
         }
 
         private void OnDestroy() {
+            PlayerController.OnNewInstance.RemoveListener(OnNewPlayer);
             if (Instance == this) Instance = null;
             Pause = false;
         }
@@ -253,6 +254,8 @@ namespace TDCore {
             playerController.CallRpcAssignTeam(UnusedTeam);
             TryInitialize();
         }
+
+        private void OnNewPlayer(PlayerController _) => TryInitialize();
 
         // This can be done better
         private void OnFirstWave(float _) {

@@ -78,6 +78,7 @@ namespace TDCore
         private void RpcAssignTeam(BattleManager.TeamId team)
         {
             Team = team;
+            Debug.LogFormat("Player {0} spawned as {1}", netId, team);
             Instances[team] = this;
             if (isLocalPlayer)
                 LocalInstance = this;

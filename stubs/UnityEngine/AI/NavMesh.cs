@@ -45,7 +45,7 @@ namespace UnityEngine.AI
     /// <summary>
     /// With updatePosition the agent moves its transform in its Update; without it, the agent's position is
     /// nextPosition, which the caller moves (as the game's Move does each frame from velocity).
-    /// velocity is the speed-limited step that reaches (stoppingDistance from) the destination without overshoot.
+    /// velocity is the speed-limited step toward the destination (no overshoot); it is zero once within stoppingDistance.
     /// </summary>
     public class NavMeshAgent : Behaviour
     {
@@ -84,9 +84,9 @@ namespace UnityEngine.AI
         {
             if (!m_HasPath || isStopped || !isOnNavMesh) return Vector3.zero;
             var diff = m_Destination - Position;
-            float d = diff.magnitude, left = d - stoppingDistance, dt = Time.deltaTime;
-            if (left <= 1e-4f) return Vector3.zero;
-            return diff / d * (limitToArrival && dt > 0f ? Mathf.Min(speed, left / dt) : speed);
+            float d = diff.magnitude, dt = Time.deltaTime;
+            if (d <= stoppingDistance || d <= 1e-4f) return Vector3.zero;
+            return diff / d * (limitToArrival && dt > 0f ? Mathf.Min(speed, d / dt) : speed);
         }
         public Vector3 velocity { get { return Velocity(true); } }
         public Vector3 desiredVelocity { get { return Velocity(false); } }
