@@ -49,7 +49,21 @@ namespace Host
             var result = Go("BattleOutcome", canvas, true).Add<UIBattleOutcome>();
             result.victory = OutcomePanel("Victory", result.transform);
             result.defeat = OutcomePanel("Defeat", result.transform);
+            BattleTowers(canvas, hud);
+            BattleHeroes(canvas, hud);
+            BattleBoosts(canvas, hud);
+            BattlePvp(canvas, hud);
+            BattleRest(canvas, hud);
         }
+
+        // Each area adds its part of the Battle scene and of the levels in its own file.
+        static partial void BattleTowers(Transform canvas, Transform hud);
+        static partial void BattleHeroes(Transform canvas, Transform hud);
+        static partial void BattleBoosts(Transform canvas, Transform hud);
+        static partial void BattlePvp(Transform canvas, Transform hud);
+        static partial void BattleRest(Transform canvas, Transform hud);
+        static partial void LevelTowers(string level, Transform places);
+        static partial void LevelHeroes(string level, GameObject team);
 
         static void BattleIndicator(string id, Transform parent)
         {
@@ -88,6 +102,8 @@ namespace Host
             var team = Go("TeamA", path[path.Length - 1]);
             team.tag = "TeamA";
             Go("HeroSpawnPoint", team.transform).tag = "HeroSpawnPoint";
+            LevelTowers(name, places);
+            LevelHeroes(name, team);
         }
     }
 }
