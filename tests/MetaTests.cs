@@ -117,6 +117,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ShopInBattlePausesItAndShowsItsTabs()
+        {
+            using (var game = new Game())
+            {
+                var output = game.Run("Map", "click Level1", "click ButtonStart", "wait 1.5", "click ShopButton", "wait 0.2", "screen",
+                    "wait 1.5", "screen", "click CloseShopButton", "wait 1.5", "screen");
+                var shop = Game.After(output, "screen");
+                Assert.Contains("TabBoosts [toggle off]", shop);
+                Assert.DoesNotContain("TabEnergy", shop);
+                string time = Regex.Match(shop, @"^Time: \d+", RegexOptions.Multiline).Value;
+                Assert.Contains(time, Game.After(output, "screen", 2)); // paused
+                Assert.DoesNotContain(time, Game.After(output, "screen", 3));
+            }
+        }
+
+        [Fact]
         public void Job29_WeaponryBuysTheNextUpgradeOfATower()
         {
             using (var game = new Game())

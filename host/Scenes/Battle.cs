@@ -52,6 +52,7 @@ namespace Host
             BattleTowers(canvas, hud);
             BattleHeroes(canvas, hud);
             BattleBoosts(canvas, hud);
+            BattleMeta(canvas, hud);
             BattlePvp(canvas, hud);
             BattleRest(canvas, hud);
         }
@@ -60,6 +61,7 @@ namespace Host
         static partial void BattleTowers(Transform canvas, Transform hud);
         static partial void BattleHeroes(Transform canvas, Transform hud);
         static partial void BattleBoosts(Transform canvas, Transform hud);
+        static partial void BattleMeta(Transform canvas, Transform hud);
         static partial void BattlePvp(Transform canvas, Transform hud);
         static partial void BattleRest(Transform canvas, Transform hud);
         static partial void LevelTowers(string level, Transform places);

@@ -1,5 +1,5 @@
-// The Map's meta part: the hero room, the shop button and the weaponry panel; and the "Shop" scene,
-// loaded additively while the shop is shown.
+// The Map's meta part: the hero room, the shop button and the weaponry panel; the battle's shop button;
+// and the "Shop" scene, loaded additively while the shop is shown.
 using System.Reflection;
 using TDCore;
 using UnityEngine;
@@ -24,6 +24,11 @@ namespace Host
             Label("Label", Button("HeroRoomButton", canvas, card.OpenHeroRoom).transform, "Heroes");
             Label("Label", Button("ShopButton", canvas).gameObject.Add<UIButtonShop>().transform, "Shop");
             Weaponry(canvas);
+        }
+
+        static partial void BattleMeta(Transform canvas, Transform hud)
+        {
+            Label("Label", Button("ShopButton", hud).gameObject.Add<UIButtonShop>().transform, "Shop");
         }
 
         static void HeroRoom(Transform canvas)
