@@ -64,6 +64,7 @@ public partial class UIMultiplayerRoom : MonoBehaviour {
 			Singleton<SocialAuthManager>.Instance.State, 
 			SocialAuthManager.ValidInstance));
 		if (isShowed) {
+			TDCore.BattleManager.currentLevel = new TDCore.LevelDescriptor(0, "LevelPVP", 0, 2);
 			if (firebaseManager.user != null) {
 				ShowRoom();
 			} else {

@@ -247,7 +247,7 @@ namespace TDCore
         private IEnumerator CreateMatch()
         {
             // Advertised with matchSize slots; on success OnMatchCreate starts hosting it.
-            yield return MatchMaker.CreateMatch(matchName, matchSize, true, string.Empty, string.Empty, string.Empty, 0, 0, OnMatchCreate);
+            yield return MatchMaker.CreateMatch(matchName, matchSize, true, string.Empty, string.Empty, string.Empty, 0, RequestDomain, OnMatchCreate);
         }
 
         /// <summary>

@@ -33,10 +33,11 @@ namespace TDCore
         [SyncVar(hook = "SetUserName")]
         private string _userName = string.Empty;
 
+        /// <summary> Set by the owner's client (the signed-in user's name); the server keeps it for all. </summary>
         public string UserName
         {
             get { return _userName; }
-            set { SetUserName(value); }
+            set { CallCmdSetUserName(value); }
         }
 
         public BattleManager.TeamId Team { get; private set; }
@@ -45,6 +46,18 @@ namespace TDCore
         {
             _userName = value;
             OnUserNameChanged.Invoke(value);
+        }
+
+        /// <summary> Weaver's sender of CmdSetUserName: in host mode the command runs here. </summary>
+        public void CallCmdSetUserName(string value)
+        {
+            CmdSetUserName(value);
+        }
+
+        [Command]
+        private void CmdSetUserName(string value)
+        {
+            SetUserName(value);
         }
 
         private IEnumerator Start()
@@ -154,6 +167,7 @@ namespace TDCore
         [ClientCallback]
         public void BattleOutcome(BattleManager.Outcome outcome, BattleManager.FinishReason finishReason)
         {
+            Debug.LogFormat("Player {0} of {1}: {2}", netId, Team, outcome);
             if (isLocalPlayer && BattleManager.Instance)
                 BattleManager.Instance.ClientOutcome(outcome, finishReason);
         }

@@ -1,6 +1,7 @@
 /*
  * A spawn clip on a TrackPath: count units of unitPrefab spread evenly over the clip (the first at
- * its start), each placed at the path's start, registered as the enemy team and sent along the path.
+ * its start), each placed at the path's start, registered as the enemy team (in a two-player level as
+ * the story's team, so they take the other team's Hearts) and sent along the path.
  * Units still due when the clip is left forward (a wave started early) are spawned then. Server only.
  */
 using UnityEngine;
@@ -18,6 +19,8 @@ namespace TDCore.Story
         {
             var playable = ScriptPlayable<Behaviour>.Create(graph);
             playable.GetBehaviour().asset = this;
+            var story = owner ? owner.GetComponent<StoryController>() : null;
+            playable.GetBehaviour().team = BattleManager.currentLevel.IsSingleplayer || !story ? BattleManager.TeamId.Enemy : story.controlTeam;
             return playable;
         }
 
@@ -25,6 +28,7 @@ namespace TDCore.Story
         {
             public Path path;
             public AssetSpawn asset;
+            public BattleManager.TeamId team;
             private int spawned;
 
             public override void OnBehaviourPlay(Playable playable, FrameData info)
@@ -51,7 +55,7 @@ namespace TDCore.Story
                 for (; spawned < Mathf.Min(due, asset.count); spawned++)
                 {
                     var unit = Object.Instantiate(asset.unitPrefab, path.Start, Quaternion.LookRotation(path.GetDirection(0)));
-                    BattleManager.Instance.ProcessUnitSpawn(unit, BattleManager.TeamId.Enemy);
+                    BattleManager.Instance.ProcessUnitSpawn(unit, team);
                     var move = unit.GetComponent<Move>();
                     if (move) move.FollowPath(path, false);
                 }

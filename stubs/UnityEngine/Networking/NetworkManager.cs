@@ -1,4 +1,4 @@
-// Stand-in for Unity's UNET NetworkManager (UnityEngine.Networking HLAPI): host, server and client start/stop with Unity's callback order in one process, matchmaking through NetworkMatch, and a stand-in opponent (the other device) that joins a hosted match.
+// Stand-in for Unity's UNET NetworkManager (UnityEngine.Networking HLAPI): host, server and client start/stop with Unity's callback order in one process, matchmaking through NetworkMatch, and a stand-in opponent (the other device) that joins a hosted match and sends its user's name.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -146,6 +146,11 @@ namespace UnityEngine.Networking
             var conn = NetworkServer.ConnectRemote("opponent");
             yield return null;
             if (session == m_Session) NetworkServer.AddPlayerMessage(conn, 0);
+            // Once its player object is spawned, its client's player sends its user's name (this game's CmdSetUserName).
+            PlayerController player = null;
+            while (session == m_Session && conn.isConnected && !conn.GetPlayerController(0, out player)) yield return null;
+            yield return null;
+            if (session == m_Session && player != null && player.gameObject != null) NetworkServer.CommandMessage(conn, player.gameObject, "CmdSetUserName", NetworkMatch.opponentName);
         }
 
         public virtual void OnServerConnect(NetworkConnection conn) { }

@@ -44,6 +44,7 @@ namespace UnityEngine.Networking.Match
         // The stand-in opponent: whether it joins a hosted match, and how long (real time) it takes to find it.
         internal static bool opponentJoins = true;
         internal static float opponentDelay = 0.5f;
+        internal static string opponentName = "Rival";
 
         class Entry
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UNET NetworkServer, NetworkClient, ClientScene, NetworkConnection, PlayerController and ConnectionConfig (UnityEngine.Networking HLAPI): a server and the host's local client in one process; remote connections are in-process stand-ins whose traffic goes nowhere.
+// Stand-in for Unity's UNET NetworkServer, NetworkClient, ClientScene, NetworkConnection, PlayerController and ConnectionConfig (UnityEngine.Networking HLAPI): a server and the host's local client in one process; remote connections are in-process stand-ins whose traffic goes nowhere (only the commands a stand-in peer sends arrive).
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -203,6 +203,18 @@ namespace UnityEngine.Networking
             s_Manager?.OnServerDisconnect(conn);
             s_Connections.Remove(conn);
             conn.isConnected = false;
+        }
+
+        // A command from a client for an object it owns: the server runs the [Command] method of that name (what the weaver's InvokeCmd does).
+        internal static void CommandMessage(NetworkConnection conn, GameObject obj, string command, params object[] args)
+        {
+            if (!active || !conn.isConnected || obj == null) return;
+            foreach (var b in obj.GetComponents<NetworkBehaviour>())
+            {
+                var m = b.GetType().GetMethod(command, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (m != null && m.IsDefined(typeof(CommandAttribute), true)) { m.Invoke(b, args); return; }
+            }
+            Debug.LogError("Found no receiver for incoming command [" + command + "] on " + obj);
         }
 
         internal static void ReadyMessage(NetworkConnection conn) { if (active && conn.isConnected) s_Manager?.OnServerReady(conn); }
