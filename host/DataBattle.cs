@@ -37,7 +37,7 @@ namespace Host
             return grades;
         }
 
-        /// <summary>The enemy: walks its path, takes a Heart at its end, pays Build when killed.</summary>
+        /// <summary>The enemy: walks its path, hits the opponents it meets, takes a Heart at its end, pays Build when killed.</summary>
         public static readonly GameObject Creep = Prefab("Creep", go =>
         {
             go.Add<NetworkIdentity>();
@@ -50,6 +50,8 @@ namespace Host
             go.Add<PathFinishAction>(p => { p.heartsToChange = -1; p.despawn = true; });
             go.Add<Sight>(s => s.layers = 1 << UnitsLayer).Set("grades", SightGrades(2f, 180f));
             go.Add<Aggro>();
+            go.Add<DamageBasic>(d => d.damage = 2f);
+            go.Add<Attack>().Set("grades", new[] { new Attack.AttackUpgrade { attackPeriod = 1f } });
             var body = Go("Body", go.transform);
             body.layer = UnitsLayer;
             body.Add<CapsuleCollider>(c => { c.radius = 0.3f; c.height = 1f; c.center = new Vector3(0, 0.5f, 0); });

@@ -287,7 +287,7 @@ namespace TDCore {
         }
 
         public void InverseTeam(GameObject unit) {
-            ProcessUnitDespawn(unit, false);
+            GetTeam(unit.tag).Remove(unit);
             var teamIdCurrent = new TeamId(unit.tag);
             teamIdCurrent.Next();
             ProcessUnitSpawn(unit, teamIdCurrent, false);
