@@ -102,7 +102,7 @@ namespace Host
         public static readonly Dictionary<string, TimelineAsset> Stories = new Dictionary<string, TimelineAsset>
         {
             { "Level1", Story("Level1Story", 4, 2, 4, 6) },
-            { "Level2", Story("Level2Story", 4, 2, 4, 6, 8) },
+            { "Level2", Armoured(Story("Level2Story", 4, 2, 4, 6, 8), 1) },   // its second wave in armour (DataTowers.cs)
             { "Level3", Story("Level3Story", 4, 3, 5, 7, 9) },
         };
     }

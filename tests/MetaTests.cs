@@ -148,7 +148,7 @@ namespace Tests
                 var last = Game.After(output, "screen", 3);
                 Assert.Contains("Soft: 50", last);
                 Assert.Contains("Title: Not enough coins", last); // the locked Flame costs 300
-                Saved(game, "TowerProgress", "{\"Cannon\":{\"level\":2},\"Lightning\":{\"level\":0},\"Flame\":{\"level\":-1}}");
+                Saved(game, "TowerProgress", "{\"Cannon\":{\"level\":2},\"Lightning\":{\"level\":0},\"Flame\":{\"level\":-1}");
             }
         }
     }

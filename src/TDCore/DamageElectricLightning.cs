@@ -51,7 +51,7 @@ namespace TDCore {
 			if (BattleManager.Instance == null || PlayerController.LocalInstance == null) {
 				return;
 			}
-			var enemies = BattleManager.Instance.GetTeam(PlayerController.LocalInstance.Team);
+			var enemies = BattleManager.Instance.GetTeam(transform.parent.tag);
 			var cur = transform.parent.gameObject;
 			float minDistSqr = float.MaxValue;
 			GameObject nearestEnemy = null;

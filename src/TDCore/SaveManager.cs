@@ -141,7 +141,8 @@ namespace TDCore
 
         public bool Remove(ISavable savable)
         {
-            return savables.Remove(savable.SaveId);
+            ISavable registered;
+            return savables.TryGetValue(savable.SaveId, out registered) && registered == savable && savables.Remove(savable.SaveId);
         }
 
         #endregion
