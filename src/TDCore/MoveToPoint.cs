@@ -78,7 +78,7 @@ namespace TDCore
       if (health && !health.IsAlive)
         return;
 
-      if (e.startHitObject.transform.root == transform)
+      if (e.startHitObject.transform && e.startHitObject.transform.root == transform)
         if (PlayerController.LocalInstance)
           MoveTo(e.hitGround.point);
     }

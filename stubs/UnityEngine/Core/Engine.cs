@@ -221,7 +221,10 @@ namespace UnityEngine
                     foreach (var c in g.m_Components.ToArray()) if (c is Behaviour b && active && Live(g)) Deactivate(b);
                 foreach (var g in Subtree(go).Reverse().ToList())
                 {
-                    foreach (var c in g.m_Components.ToArray()) DestroyComponent(c);
+                    // Every component gets OnDestroy while its siblings can still be found (as in Unity), then all are gone.
+                    var cs = g.m_Components.ToArray();
+                    foreach (var c in cs) DestroyComponent(c, false);
+                    foreach (var c in cs) c.m_Destroyed = true;
                     g.m_Destroyed = true;
                     s_GameObjects.Remove(g);
                 }
@@ -241,7 +244,7 @@ namespace UnityEngine
             }
         }
 
-        static void DestroyComponent(Component c)
+        static void DestroyComponent(Component c, bool mark = true)
         {
             if (c.m_Destroyed) return;
             if (c is Behaviour b)
@@ -250,7 +253,7 @@ namespace UnityEngine
                 if (b.m_Awoken) Call(b, "OnDestroy");
                 s_Behaviours.Remove(b);
             }
-            c.m_Destroyed = true;
+            c.m_Destroyed = mark;
         }
 
         // ---- application events ----
