@@ -45,7 +45,7 @@ namespace Host
             go.Add<NavMeshAgent>(a => { a.speed = 5f; a.angularSpeed = 720f; a.stoppingDistance = 0.1f; a.radius = 0.3f; });
             go.Add<Move>();
             go.Add<Health>().Set("grades", new[] { new Health.Params { total = 10 } });
-            go.Add<Death>();
+            go.Add<Death>(d => d.deathPrefab = CreepDeath);
             go.Add<RewardOnDeath>(r => r.reward = P(GameResource.Id.Build, 5));
             go.Add<PathFinishAction>(p => { p.heartsToChange = -1; p.despawn = true; });
             go.Add<Sight>(s => s.layers = 1 << UnitsLayer).Set("grades", SightGrades(2f, 180f));
@@ -55,6 +55,7 @@ namespace Host
             var body = Go("Body", go.transform);
             body.layer = UnitsLayer;
             body.Add<CapsuleCollider>(c => { c.radius = 0.3f; c.height = 1f; c.center = new Vector3(0, 0.5f, 0); });
+            Dust(go);
         });
 
         /// <summary>The wave launcher's button: pressed, the next wave starts early; its Progress fills over the countdown.</summary>

@@ -73,9 +73,11 @@ namespace Host
         public static readonly GameObject Turret = BoostUnit("Turret", go =>
         {
             Fighter(go, 50f, 3f, 1, 0.5f, 5f);
+            go.Add<HealthRegeneration>(h => h.rate = 2f);
             var body = Go("Body", go.transform);
             body.layer = LayerMask.Register("Units");
-            body.Add<CapsuleCollider>(c => { c.radius = 0.4f; c.height = 1f; c.center = new Vector3(0, 0.5f, 0); });
+            var collider = body.Add<CapsuleCollider>(c => { c.radius = 0.4f; c.height = 1f; c.center = new Vector3(0, 0.5f, 0); });
+            go.Add<AutoSpawnUISelectabe>(a => { a.selectableUI = Selection; a.body = collider; });
         });
 
         public static readonly GameObject SabotageFX = Prefab("SabotageFX", go => { });

@@ -119,7 +119,7 @@ namespace Host
             {
                 go.Add<DamageBasic>(d => { d.damage = 10; d.upgrades = new[] { 10f, 14f, 18f }; }).Set("type", Health.ChangeCause.DamagePhysical);
                 Aims(go);
-                go.Add<TowerShotView>().Set("_levelPrefabs", Effects("CannonShot", 3));
+                go.Add<TowerShotView>().Set("_levelPrefabs", Flashes(Effects("CannonShot", 3)));
                 go.Add<TowerHitView>().Set("_levelPrefabs", Effects("CannonHit", 3, 0.5f));
             });
         }
@@ -131,7 +131,7 @@ namespace Host
             return TowerPrefab("Lightning", 1, new[] { 4f, 4.5f, 5f }, new[] { 1f, 0.8f, 0.6f }, go =>
             {
                 go.Add<DamageElectric>(d => { d.lightningPrefab = bolt.GetComponent<DamageElectricLightning>(); d.lightningDamage = 24; d.lightningJumpsCount = 3; });
-                go.Add<TowerAttackView>().Set("_levelPrefabs", Effects("LightningGlow", 3));
+                go.Add<TowerAttackView>().Set("_levelPrefabs", Flashes(Effects("LightningGlow", 3)));
             });
         }
 
@@ -191,7 +191,7 @@ namespace Host
             {
                 go.Add<Spawn>(s => { s.spawnPrefab = rocket; s.damage = 10; s.upgrades = new[] { 10f, 14f, 18f }; });
                 Aims(go);
-                go.Add<TowerShotView>().Set("_levelPrefabs", Effects("RocketsShot", 3));
+                go.Add<TowerShotView>().Set("_levelPrefabs", Flashes(Effects("RocketsShot", 3)));
             });
         }
 

@@ -51,7 +51,8 @@ namespace Tests
             var (turn, height) = (rock.rotation, buoy.position);
             Host.Program.Run(1);
             Assert.InRange(Quaternion.Angle(turn, rock.rotation), 4.5f, 5.5f);   // 0.1 degree a frame around up
-            Assert.InRange(buoy.position.y - height.y, 0.3f, 0.5f);              // rising on its sine from 0 toward 1
+            Assert.NotEqual(height.y, buoy.position.y);                          // floating on its sine between 0 and 1 (at the time
+            Assert.Equal(0.5f + 0.5f * Mathf.Sin(Time.time), buoy.position.y, 3);  // other in-process tests may have run on)
             Assert.Equal(0f, buoy.position.x);
         }
     }
