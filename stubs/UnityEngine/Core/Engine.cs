@@ -21,7 +21,6 @@ namespace UnityEngine
         internal static SceneData s_LoadingScene;
         /// <summary>Hooks run each frame after Update (input clearing etc.).</summary>
         internal static event Action EndOfFrame;
-        internal static event Action AfterUpdate;
         internal static event Action BeforeUpdate;
 
         internal static void Register(GameObject go)
@@ -174,7 +173,6 @@ namespace UnityEngine
                 Time.EndFixed();
             }
             foreach (var b in s_Behaviours.ToArray()) if (Updatable(b)) Call(b, "Update");
-            AfterUpdate?.Invoke();
             Coroutines.Step(Coroutines.Phase.Update);
             RunStarts();
             foreach (var b in s_Behaviours.ToArray()) if (Updatable(b)) Call(b, "LateUpdate");
@@ -258,10 +256,6 @@ namespace UnityEngine
 
         // ---- application events ----
         internal static void Quit() { CallAll("OnApplicationQuit", true); foreach (var so in s_ScriptableObjects.ToArray()) Call(so, "OnApplicationQuit"); }
-        internal static void SendToAll(string name, object arg)
-        {
-            foreach (var b in s_Behaviours.ToArray()) if (!b.m_Destroyed && b.m_Awoken && Live(b.gameObject)) Send(b, name, arg);
-        }
 
         /// <summary>Called when a scene finished building: Awake/OnEnable in hierarchy order.</summary>
         internal static void AwakeScene(SceneData scene)
@@ -294,7 +288,6 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             bool asset = Engine.s_BuildingAsset;
             var pending = new List<GameObject>();
-            var prevAsset = Engine.s_BuildingAsset;
             var rootCopy = CopyObject(srcGo, map, pending);
             foreach (var pair in map.ToList())
                 if (pair.Key is Component sc && !(sc is Transform)) { CopyFields(sc, pair.Value, map); EnsureSerialized(pair.Value, 0); }

@@ -31,7 +31,6 @@ namespace UnityEngine
         }
         internal static void RemoveRoot(GameObject go) { go.m_Scene?.roots.Remove(go.transform); }
         internal static List<Transform> RootTransforms(GameObject go) { return go.m_Scene != null ? go.m_Scene.roots : new List<Transform>(); }
-        internal static void SyncRoots(GameObject go, List<Transform> list) { }
         internal static void MoveToDontDestroy(GameObject go) { RemoveRoot(go); AddRoot(go, s_DontDestroy); }
 
         internal static int IndexOf(string name) { return s_Registered.FindIndex(p => p.Key == name); }

@@ -96,7 +96,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) { return Find(n); }
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 
         List<Transform> Siblings { get { return m_Parent != null ? m_Parent.m_Children : Scenes.RootTransforms(gameObject); } }
@@ -105,7 +104,6 @@ namespace UnityEngine
         {
             var s = Siblings; s.Remove(this);
             s.Insert(Mathf.Clamp(index, 0, s.Count), this);
-            Scenes.SyncRoots(gameObject, s);
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
@@ -150,7 +148,6 @@ namespace UnityEngine
         public enum Axis { Horizontal, Vertical }
         public enum Edge { Left, Right, Top, Bottom }
 
-        internal override void CopyFrom(Transform t) { base.CopyFrom(t); }
         public Vector2 anchoredPosition { get { return new Vector2(localPosition.x, localPosition.y); } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
         public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
