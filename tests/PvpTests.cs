@@ -61,6 +61,25 @@ namespace Tests
             }
         }
 
+        /// <summary>The messager of a single-player battle is gone before it starts, and the one of the match before is gone too.</summary>
+        [Fact]
+        public void Job24_ASinglePlayerBattleGoesOnOfflineAlsoAfterAMatch()
+        {
+            using (var game = new Game())
+            {
+                var battle = Game.After(game.Run("Map", "online off", "click Level1", "click ButtonStart", "wait 3", "screen"), "screen");
+                Assert.Contains("Heart: 10", battle);
+                Assert.DoesNotContain("No internet", battle);
+
+                var output = game.Run("Map", Play("click WaveButton(Clone)", "wait 4", "click MenuButton", "wait 1",
+                    "click Level1", "click ButtonStart", "wait 3", "online off", "wait 2", "screen"));
+                battle = Game.After(output, "screen", 3);
+                Assert.Contains("Heart: 10", battle);
+                Assert.DoesNotContain("No internet", battle);
+                Assert.DoesNotContain("TeamA: Lose", output);
+            }
+        }
+
         [Fact]
         public void Job24_LosingTheInternetInAMatchReturnsToTheMapWithTheMessage()
         {

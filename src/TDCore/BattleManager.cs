@@ -233,13 +233,12 @@ namespace TDCore {
             if (NetworkController.Instance)
                 NetworkController.Instance.OnDisconnected.AddListener(Quit);
 
-            PlayerController.OnNewInstance.AddListener(OnNewPlayer);
+            PlayerController.OnNewInstance.AddListener(_ => TryInitialize());
             TryInitialize();
             #endregion
         }
 
         private void OnDestroy() {
-            PlayerController.OnNewInstance.RemoveListener(OnNewPlayer);
             if (Instance == this) Instance = null;
             Pause = false;
         }
@@ -254,8 +253,6 @@ namespace TDCore {
             playerController.CallRpcAssignTeam(UnusedTeam);
             TryInitialize();
         }
-
-        private void OnNewPlayer(PlayerController _) => TryInitialize();
 
         // This can be done better
         private void OnFirstWave(float _) {

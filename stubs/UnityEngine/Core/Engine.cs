@@ -187,18 +187,25 @@ namespace UnityEngine
         static void RunStarts()
         {
             foreach (var b in s_Behaviours.ToArray())
-                if (!b.m_Started && !b.m_Destroyed && b.isActiveAndEnabled && Live(b.gameObject))
+                if (!b.m_Started && !b.m_Destroyed && b.isActiveAndEnabled && Live(b.gameObject) && !DestroyPending(b))
                 {
                     b.m_Started = true;
                     Call(b, "Start");
                 }
         }
 
+        /// <summary>Destroyed (with no delay) before its Start: as in Unity, it gets no Start.</summary>
+        static bool DestroyPending(Behaviour b)
+        {
+            if (b.m_DestroyQueued) return true;
+            for (var t = b.transform; t != null; t = t.m_Parent) if (t.gameObject.m_DestroyQueued) return true;
+            return false;
+        }
+
         // ---- destruction ----
         internal static void ScheduleDestroy(Object o, float t)
         {
-            if (t <= 0 && o.m_DestroyQueued) return;
-            o.m_DestroyQueued = true;
+            if (t <= 0) { if (o.m_DestroyQueued) return; o.m_DestroyQueued = true; }
             s_DestroyQueue.Add(new KeyValuePair<float, Object>(Time.time + t, o));
         }
 

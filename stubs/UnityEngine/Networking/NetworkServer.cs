@@ -112,7 +112,7 @@ namespace UnityEngine.Networking
         // The spawn message for remote observers carries the initial state; the bytes reach nobody in this process.
         static void SendSpawn(NetworkIdentity uv)
         {
-            try { uv.SerializeAll(new NetworkWriter()); } catch (NullReferenceException) { } catch (Exception e) { Debug.LogException(e); }
+            try { uv.SerializeAll(new NetworkWriter()); } catch (Exception e) { Debug.LogException(e); }
         }
 
         public static void Destroy(GameObject obj)
@@ -226,7 +226,7 @@ namespace UnityEngine.Networking
             var writer = new NetworkWriter();
             foreach (var uv in objects.Values.ToArray())
                 if (uv != null)
-                    try { uv.SerializeDirty(writer); } catch (NullReferenceException) { } catch (Exception e) { Debug.LogException(e); }
+                    try { uv.SerializeDirty(writer); } catch (Exception e) { Debug.LogException(e); }
         }
     }
 

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Events (UnityEvent family, UnityAction delegates): runtime listeners (duplicates allowed, invoked over a snapshot) plus host-wired persistent calls.
+// Stand-in for Unity's UnityEngine.Events (UnityEvent family, UnityAction delegates): runtime listeners (duplicates allowed, invoked over a snapshot,
+// destroyed targets skipped) plus host-wired persistent calls.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -30,7 +31,12 @@ namespace UnityEngine.Events
         internal void AddPersistentListener(Object target, string method, string argument = null)
             => (m_PersistentCalls ?? (m_PersistentCalls = new List<PersistentCall>())).Add(new PersistentCall { target = target, method = method, argument = argument });
 
-        protected Delegate[] Snapshot() => _calls == null || _calls.Count == 0 ? Array.Empty<Delegate>() : _calls.ToArray();
+        /// <summary>The listeners at the time of the call; as in Unity, one whose target is a destroyed Object is skipped.</summary>
+        protected IEnumerable<Delegate> Snapshot()
+        {
+            if (_calls == null) yield break;
+            foreach (var d in _calls.ToArray()) if (!(d.Target is Object o) || o != null) yield return d;
+        }
         protected bool HasPersistent => m_PersistentCalls != null && m_PersistentCalls.Count > 0;
 
         protected void InvokePersistent(object[] args)
