@@ -2,6 +2,7 @@
 using TDCore;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.UI;
 using static Host.Build;
 
 namespace Host
@@ -53,6 +54,14 @@ namespace Host
         public static readonly AudioMixer Mixer = new AudioMixer { name = "Mixer" };
         public static readonly AudioMixerSnapshot[] Snapshots = System.Array.ConvertAll(new[] { "All", "Sound", "Music", "None" }, n => new AudioMixerSnapshot { name = n });
         public static readonly AudioSource AudioSourcePrefab = Prefab("AudioSource", go => go.Add<AudioSource>(s => s.playOnAwake = false)).GetComponent<AudioSource>();
+
+        public static readonly UIMessageBox MessageBox = Prefab("UIMessageBox", go => go.Add<UIMessageBox>(b =>
+        {
+            b.title = Label("Title", go.transform);
+            b.body = Label("Body", go.transform);
+            b.buttonsPivot = Go("Buttons", go.transform, true).transform;
+            b.buttonPrefab = Prefab("Button", button => Label("Label", button.transform), true).Add<Image>().gameObject.Add<Button>();
+        }), true).GetComponent<UIMessageBox>();
 
         public static readonly Localization Phrases = Asset<Localization>("Localization", l => l.phrasesFilePath = "Phrases");
     }

@@ -130,7 +130,12 @@ namespace Host
             var bolt = Prefab("Lightning", go => { go.Add<LineRenderer>(); go.Add<DamageElectricLightning>(); });
             return TowerPrefab("Lightning", 1, new[] { 4f, 4.5f, 5f }, new[] { 1f, 0.8f, 0.6f }, go =>
             {
-                go.Add<DamageElectric>(d => { d.lightningPrefab = bolt.GetComponent<DamageElectricLightning>(); d.lightningDamage = 24; d.lightningJumpsCount = 3; });
+                // A strike deals 24 in all (24 a second on each of its 4 creeps for 0.25 s), at every level.
+                go.Add<DamageElectric>(d =>
+                {
+                    d.lightningPrefab = bolt.GetComponent<DamageElectricLightning>(); d.lightningDamage = 24; d.lightningJumpsCount = 3;
+                    d.damage = 24; d.upgrades = new[] { 24f, 24f, 24f };
+                });
                 go.Add<TowerAttackView>().Set("_levelPrefabs", Flashes(Effects("LightningGlow", 3)));
             });
         }
@@ -150,7 +155,12 @@ namespace Host
                 });
             return TowerPrefab("Flame", 1, new[] { 4f, 4.5f, 5f }, new[] { 0.5f, 0.45f, 0.4f }, go =>
             {
-                go.Add<DamageFire>(d => { d.flamePrefab = fire.GetComponent<DamageFireFlame>(); d.flameDuration = 1.5f; });
+                // The flame burns 10 a second, kept alight by each attack: per attack, 10 times the level's attack period.
+                go.Add<DamageFire>(d =>
+                {
+                    d.flamePrefab = fire.GetComponent<DamageFireFlame>(); d.flameDuration = 1.5f;
+                    d.damage = 5; d.upgrades = new[] { 5f, 4.5f, 4f };
+                });
                 Aims(go);
                 go.Add<TowerAttackView>().Set("_levelPrefabs", jets);
                 go.Add<Beam>();

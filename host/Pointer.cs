@@ -1,4 +1,4 @@
-// The player's finger and keyboard: turns the host's tap, drag, click and key commands into Input and EventSystem state.
+// The player's fingers and keyboard: turns the host's tap, drag, pinch, click and key commands into Input and EventSystem state.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -50,6 +50,26 @@ namespace Host
                 Program.Step();
             }
             Input.TouchUp(0);
+            Program.Step();
+            Program.Step();
+        }
+
+        /// <summary>Two fingers down at a0 and b0, moved together to a1 and b1, lifted.</summary>
+        public static void Pinch(Vector3 a0, Vector3 b0, Vector3 a1, Vector3 b1)
+        {
+            Vector2 sa = ToScreen(a0), sb = ToScreen(b0), ea = ToScreen(a1), eb = ToScreen(b1);
+            Input.TouchDown(0, sa);
+            Input.TouchDown(1, sb);
+            Program.Step();
+            const int steps = 10;
+            for (int i = 1; i <= steps; i++)
+            {
+                Input.TouchMove(0, Vector2.Lerp(sa, ea, i / (float)steps));
+                Input.TouchMove(1, Vector2.Lerp(sb, eb, i / (float)steps));
+                Program.Step();
+            }
+            Input.TouchUp(0);
+            Input.TouchUp(1);
             Program.Step();
             Program.Step();
         }

@@ -66,6 +66,10 @@ namespace Host
                 case "click": Click(line.Substring(line.IndexOf(' ') + 1).Trim()); break;
                 case "tap": Pointer.Tap(new Vector3(f(1), 0, f(2))); break;
                 case "drag": Pointer.Drag(new Vector3(f(1), 0, f(2)), new Vector3(f(3), 0, f(4))); break;
+                case "pinch":
+                    Pointer.Pinch(new Vector3(f(1) - f(3) / 2, 0, f(2)), new Vector3(f(1) + f(3) / 2, 0, f(2)), new Vector3(f(1) - f(4) / 2, 0, f(2)), new Vector3(f(1) + f(4) / 2, 0, f(2)));
+                    if (Camera.main != null) Console.WriteLine("Camera: " + Camera.main.transform.position);
+                    break;
                 case "online":
                     Application.internetReachability = a[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
                     Run(FrameTime);

@@ -21,9 +21,4 @@ public struct RangeFloat
     public bool IsCorrect { get { return min < max; } }
 
     public float Magnitude { get { return max - min; } }
-
-    public override string ToString()
-    {
-        return string.Format("[{0}, {1}]", min, max);
-    }
 }

@@ -1,8 +1,8 @@
 /*
  * A slot where its team (the slot's tag) builds one tower under towerPivot. Building and upgrading
- * pay the level's buildingCost from the team's battle resources; selling refunds sellRate of all
- * that was spent on the tower (a sellRate of 0 refunds it all). The selection marker and the attack
- * area preview are optional.
+ * pay the level's buildingCost from the team's battle resources; selling refunds sellRate of the
+ * tower's base cost, the cost of level 0 (a sellRate of 0 refunds that cost). The selection marker
+ * and the attack area preview are optional.
  */
 using System;
 using TDCore;
@@ -17,8 +17,6 @@ public class TowerPlace : MonoBehaviour
     /// <summary> Scaled to the previewed radius in x and z (a disc of diameter 1 at scale 1). </summary>
     public Transform attackArea;
 
-    private int _spent;
-
     public Vector3 CenterOffset { get { return centerOffset; } }
     public BattleManager.TeamId Team { get { return tag; } }
     public UpgradableTower Upgradable { get { return towerPivot.GetComponentInChildren<UpgradableTower>(); } }
@@ -31,13 +29,12 @@ public class TowerPlace : MonoBehaviour
             var upgradable = Upgradable;
             var info = upgradable ? upgradable.CurrentTowerInfo : null;
             if (info == null) return 0;
-            return Mathf.RoundToInt(_spent * (info.sellRate > 0 ? info.sellRate : 1));
+            return Mathf.RoundToInt(info.upgrades[0].buildingCost.amount * (info.sellRate > 0 ? info.sellRate : 1));
         }
     }
 
     private void Awake()
     {
-        if (towerPivot == null) towerPivot = transform;
         Deselect();
     }
 
@@ -81,7 +78,6 @@ public class TowerPlace : MonoBehaviour
         var info = upgradable.CurrentTowerInfo;
         if (info != null && BattleResourcesManager.Instance)
             BattleResourcesManager.Instance.Reward(new GameResource.Price(info.upgrades[0].buildingCost.id, CurrentTowerSellingCost), Team);
-        _spent = 0;
         var tower = upgradable.gameObject;
         tower.transform.SetParent(null);
         if (BattleManager.Instance)
@@ -115,8 +111,6 @@ public class TowerPlace : MonoBehaviour
 
     private void Pay(TowersInfo.TowerInfo info, int level)
     {
-        var cost = info.upgrades[level].buildingCost;
-        BattleResourcesManager.Instance.Pay(cost, Team);
-        _spent += cost.amount;
+        BattleResourcesManager.Instance.Pay(info.upgrades[level].buildingCost, Team);
     }
 }

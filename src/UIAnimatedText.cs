@@ -10,8 +10,7 @@ public class UIAnimatedText : MonoBehaviour
 
     public void SetValue(string value, bool animate)
     {
-        if (text == null) text = GetComponentInChildren<Text>(true);
-        if (text) text.text = value;
+        text.text = value;
         var animator = GetComponent<Animator>();
         if (animate && animator) animator.SetTrigger("change");
     }

@@ -16,15 +16,7 @@ public class UIHeroAbilityDescription : MonoBehaviour
     {
         if (info == null) return;
         if (icon) icon.sprite = info.icon;
-        if (title) title.text = Translate(info.Name);
-        if (description) description.text = Translate(info.Name + "_desc");
-    }
-
-    private static string Translate(string phraseId)
-    {
-        string translation;
-        var localization = Localization.Instance;
-        return localization != null && localization.phrases != null && localization.phrases.TryGetValue(phraseId, out translation)
-            ? translation : phraseId;
+        if (title) title.text = Localization.Translate(info.Name);
+        if (description) description.text = Localization.Translate(info.Name + "_desc");
     }
 }

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 /// </summary>
 public abstract class UIIndicator : MonoBehaviour
 {
-    [Tooltip("found among the children when empty")]
     public Text valueText;
     [Tooltip("optional; empty while the maximum is unbounded")]
     public Text maxValueText;
@@ -22,10 +21,7 @@ public abstract class UIIndicator : MonoBehaviour
 
     protected void UpdateUI()
     {
-        if (valueText == null)
-            valueText = GetComponentInChildren<Text>();
-        if (valueText != null)
-            valueText.text = Value.ToString();
+        valueText.text = Value.ToString();
         if (maxValueText != null)
             maxValueText.text = MaxValue < int.MaxValue ? MaxValue.ToString() : string.Empty;
     }

@@ -1,7 +1,11 @@
 // Boosts (job 15): a HUD button arms a boost, a tap fires it - air strike, mines, turret, sabotage; each use takes one
 // from its stock (the saved resource), none left, none fired. Started from the Map as a player would.
+using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
+using TDCore;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -75,6 +79,23 @@ namespace Tests
                 Assert.Equal(7, Value(after, "Heart"));          // killed by its own side as one of the player's (no Build for it)
                 Assert.Equal(Value(during, "Build"), Value(after, "Build"));
             }
+        }
+
+        /// <summary>Nothing the host prints shows a creep's side, so this one runs the debug scene's battle here.</summary>
+        [Fact]
+        public void ASabotagedCreepGoesBackToItsSideAfterItsTime()
+        {
+            RestTests.StartDebugSceneHere();
+            Host.Pointer.PressUI(GameObject.Find("WaveButton(Clone)").GetComponent<Button>());
+            Host.Program.Run(1.5f);
+            // The third creep of the wave: only the fourth, behind it, turns on it, too slowly to kill it in time.
+            var creep = BattleManager.Instance.GetTeam("Enemy").OrderBy(c => c.transform.position.x).ElementAt(1);
+            Host.Pointer.PressUI(GameObject.Find("BoostSabotage").GetComponent<Button>());
+            Host.Pointer.Tap(creep.transform.position);
+            Assert.Equal("TeamA", creep.tag);
+            Host.Program.Run(3.1f);
+            Assert.Equal("Enemy", creep.tag);
+            Assert.Contains(creep, BattleManager.Instance.GetTeam("Enemy"));
         }
 
         [Fact]

@@ -51,9 +51,13 @@ namespace Tests
         {
             using (var game = new Game())
             {
-                Assert.Contains("AbilityName: Shield", Game.After(game.Run("Map", "click Level1", "screen"), "screen"));
+                var card = Game.After(game.Run("Map", "click Level1", "screen"), "screen");
+                foreach (var line in new[] { "AbilityName: Shield", "Label: Level 1", "Title: Level 1" })
+                    Assert.Contains(line, card);
                 game.Write("playerprefs.json", "{\"TDCore_Language\": \"Russian\"}");
-                Assert.Contains("AbilityName: Щит", Game.After(game.Run("Map", "click Level1", "screen"), "screen"));
+                card = Game.After(game.Run("Map", "click Level1", "screen"), "screen");
+                foreach (var line in new[] { "AbilityName: Щит", "Label: Уровень 1", "Title: Уровень 1" })
+                    Assert.Contains(line, card);
             }
         }
 

@@ -143,7 +143,7 @@ namespace Tests
 
             // Two fingers moving apart bring the camera down toward the ground.
             var before = camera.position;
-            Pinch(new Vector3(-1, 0, 2), new Vector3(1, 0, 2), new Vector3(-3, 0, 2), new Vector3(3, 0, 2));
+            Host.Pointer.Pinch(new Vector3(-1, 0, 2), new Vector3(1, 0, 2), new Vector3(-3, 0, 2), new Vector3(3, 0, 2));
             Assert.True(camera.position.y < before.y - 1, "zoomed in: " + camera.position);
 
             // The hero's button centres the view on the hero.
@@ -154,28 +154,24 @@ namespace Tests
             Assert.True((centre - heroAt).magnitude < 1, "the view's centre " + centre + " is at the hero");
         }
 
+        [Fact]
+        public void ThePinchCommandZoomsInAndOutNoFurtherThanTheBounds()
+        {
+            using (var game = new Game())
+            {
+                string apart = "pinch 0 2 2 6", together = "pinch 0 2 6 2";
+                var output = game.Run("Map", Play(apart, apart, apart, together, together, together));
+                System.Func<string, int, float> height = (pinch, n) => float.Parse(Regex.Match(Game.After(output, pinch, n), @"Camera: \([-\d.]+, ([\d.]+),").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+                Assert.InRange(height(apart, 1), 5.5f, 19);   // down from 20 toward the ground
+                Assert.Equal(5, height(apart, 3));             // no lower than 5
+                Assert.InRange(height(together, 1), 5.5f, 19);
+                Assert.Equal(20, height(together, 3));         // no higher than 20
+            }
+        }
+
         static void Click(string name)
         {
             Host.Pointer.PressUI(Object.FindObjectsOfType<Button>().First(b => b.name == name));
-        }
-
-        static void Pinch(Vector3 a0, Vector3 b0, Vector3 a1, Vector3 b1)
-        {
-            System.Func<Vector3, Vector2> screen = p => Camera.main.WorldToScreenPoint(p);
-            Vector2 sa = screen(a0), sb = screen(b0), ea = screen(a1), eb = screen(b1);
-            Input.TouchDown(0, sa);
-            Input.TouchDown(1, sb);
-            Host.Program.Step();
-            for (int i = 1; i <= 10; i++)
-            {
-                Input.TouchMove(0, Vector2.Lerp(sa, ea, i / 10f));
-                Input.TouchMove(1, Vector2.Lerp(sb, eb, i / 10f));
-                Host.Program.Step();
-            }
-            Input.TouchUp(0);
-            Input.TouchUp(1);
-            Host.Program.Step();
-            Host.Program.Step();
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Tests
                 var output = game.Run("Map", "screen", "click Level1", "screen");
                 Assert.Contains("Level2 [button disabled]", Game.After(output, "screen"));
                 var card = Game.After(output, "screen", 2);
-                foreach (var line in new[] { "Title: #Level# 1", "Cost: 5", "Reward: 50", "Star1 [toggle disabled off]", "Easy [toggle on]", "Hard [toggle disabled off]",
+                foreach (var line in new[] { "Title: Level 1", "Cost: 5", "Reward: 50", "Star1 [toggle disabled off]", "Easy [toggle on]", "Hard [toggle disabled off]",
                     "HeroImage [image Knight]", "AbilityName: Shield", "AbilityName: Inspiration", "AbilityDesc: Active: the hero takes no damage for a while." })
                     Assert.Contains(line, card);
             }
@@ -56,7 +56,7 @@ namespace Tests
                 foreach (var line in new[] { "Star1 [toggle disabled off]", "Easy [toggle off]", "Hard [toggle on]", "Reward: 100" })
                     Assert.Contains(line, hard);
                 var level2 = Game.After(output, "screen", 4);
-                foreach (var line in new[] { "Title: #Level# 2", "Cost: 6", "Easy [toggle on]", "Hard [toggle disabled off]" })
+                foreach (var line in new[] { "Title: Level 2", "Cost: 6", "Easy [toggle on]", "Hard [toggle disabled off]" })
                     Assert.Contains(line, level2);
             }
         }
@@ -107,7 +107,7 @@ namespace Tests
         }
 
         [Fact]
-        public void EnergyNeverRisesAboveTheMaximum()
+        public void EnergyNeverRisesAboveTheMaximumNorFallsToIt()
         {
             using (var game = new Game())
             {
@@ -116,6 +116,9 @@ namespace Tests
                 Assert.Equal(100, Energy(Game.After(output, "screen")));
                 Assert.Equal(100, Energy(Game.After(output, "screen", 2)));
                 Assert.Contains("\"LocalTimers\":\"[]\"", game.Save);
+
+                game.Write("slot.save", SaveFile(140, 100, 1000));   // bought above the maximum while the timer ran
+                Assert.Equal(140, Energy(Game.After(game.Run("Map", "screen"), "screen")));
             }
         }
     }

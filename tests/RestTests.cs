@@ -12,7 +12,7 @@ namespace Tests
     public class RestTests
     {
         /// <summary>The debug scene in the test's own process, its test level loaded (the save folder is fresh if nothing chose one before).</summary>
-        static void StartDebugSceneHere()
+        internal static void StartDebugSceneHere()
         {
             Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "td-test-" + Guid.NewGuid().ToString("N")));
             Host.Scenes.Register();

@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using TDCore;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -64,10 +67,10 @@ namespace Tests
                 Assert.Contains("Badge [image Frost2]", upgraded);             // the look of level 2
                 Assert.Equal(0, Markers(Game.After(output, "screen", 8)));      // nothing affordable, no hints
                 var last = Game.After(output, "screen", 9);                    // the last level: only selling
-                Assert.Contains("Icon [image Sell]\nPrice: 40\n", last.Replace("\r", ""));
+                Assert.Contains("Icon [image Sell]\nPrice: 18\n", last.Replace("\r", ""));
                 Assert.DoesNotContain("Icon [image Upgrade]", last);
                 var sold = Game.After(output, "screen", 10);
-                Assert.Contains("Build: 60", sold);                            // half of the 80 spent
+                Assert.Contains("Build: 38", sold);                            // half of its base cost, 35
                 Assert.DoesNotContain("Badge", sold);
             }
         }
@@ -107,23 +110,36 @@ namespace Tests
             }
         }
 
-        /// <summary>Lightning, flame and rockets each stop Level1's first wave alone; frost kills none but holds them back.</summary>
+        /// <summary>Lightning, flame and rockets each stop Level1's first wave alone; frost kills none but holds them back. The menu shows what each deals.</summary>
         [Theory]
-        [InlineData(2, 50, 4)]
-        [InlineData(3, 45, 4)]
-        [InlineData(5, 60, 4)]
-        [InlineData(4, 35, 0)]
-        public void EachWayOfFightingStopsTheFirstWave(int button, int cost, int kills)
+        [InlineData(2, 50, 4, "Damage: 24")]
+        [InlineData(3, 45, 4, "Damage: 10")]
+        [InlineData(5, 60, 4, "Damage: 10")]
+        [InlineData(4, 35, 0, "Radius: 4")]
+        public void EachWayOfFightingStopsTheFirstWave(int button, int cost, int kills, string shown)
         {
             using (var game = new Game())
             {
                 game.Write("slot.save", SaveFile("\"Cannon\":{\"level\":0},\"Lightning\":{\"level\":0},\"Flame\":{\"level\":0},\"Frost\":{\"level\":0},\"Rockets\":{\"level\":0}"));
-                var output = game.Run("Map", Play("Level1", Build(Place2, button).Concat(new[] { "screen", "click WaveButton(Clone)", "wait 0.1", "screen", "wait 5.5", "screen" }).ToArray()));
-                Assert.Equal(100 - cost, Value(Game.After(output, "screen"), "Build"));
-                var end = Game.After(output, "screen", 3);
+                var output = game.Run("Map", Play("Level1", Place2, Button + button, "screen", Button + button, "screen", "click WaveButton(Clone)", "wait 0.1", "screen", "wait 5.5", "screen"));
+                Assert.Contains(shown, Game.After(output, "screen"));
+                Assert.Equal(100 - cost, Value(Game.After(output, "screen", 2), "Build"));
+                var end = Game.After(output, "screen", 4);
                 Assert.Equal(10, Value(end, "Heart"));   // without towers 4 creeps are through by now
-                Assert.Equal(Value(Game.After(output, "screen", 2), "Build") + kills * 5, Value(end, "Build"));
+                Assert.Equal(Value(Game.After(output, "screen", 3), "Build") + kills * 5, Value(end, "Build"));
             }
+        }
+
+        /// <summary>Nothing the host prints shows how much a creep is slowed, so this one runs the debug scene's battle here.</summary>
+        [Fact]
+        public void AnUpgradedFrostSlowsByItsSecondEntry()
+        {
+            RestTests.StartDebugSceneHere();
+            GameObject.Find("TowerPlace1").GetComponent<TowerPlace>().Build(Host.Data.Towers.towers.First(t => t.Name == "Frost"), 1);
+            Host.Pointer.PressUI(GameObject.Find("WaveButton(Clone)").GetComponent<Button>());
+            TemporaryMoveSpeed slowed = null;
+            for (int i = 0; i < 200 && slowed == null; i++) { Host.Program.Step(); slowed = Object.FindObjectOfType<TemporaryMoveSpeed>(); }
+            Assert.Equal(0.25f, slowed.ratio);
         }
 
         /// <summary>Level2's second wave is armoured against physical damage: the cannon that stops the first wave lets most of it through.</summary>

@@ -70,8 +70,8 @@ namespace Host
         static void BattleIndicator(string id, Transform parent)
         {
             var go = Go(id + "Indicator", parent, true);
-            Label(id, go.transform);
-            go.Add<UIBattleResourceIndicator>(i => i.id = id);
+            var label = Label(id, go.transform);
+            go.Add<UIBattleResourceIndicator>(i => { i.id = id; i.valueText = label; });
         }
 
         static GameObject OutcomePanel(string name, Transform parent)

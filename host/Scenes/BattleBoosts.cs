@@ -21,8 +21,8 @@ namespace Host
             {
                 var button = Button("Boost" + id, buttons);
                 button.onClick.AddPersistentListener(manager, "Init", id);
-                Label(id, button.transform);
-                button.gameObject.Add<UIResourceIndicator>(i => i.id = id);
+                var label = Label(id, button.transform);
+                button.gameObject.Add<UIResourceIndicator>(i => { i.id = id; i.valueText = label; });
             }
         }
     }

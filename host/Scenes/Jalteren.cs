@@ -29,7 +29,7 @@ namespace Host
             water.Add<MeshRenderer>(r => r.sharedMaterial = material);
             var waterShader = water.Add<WaterShader>();
             var depth = water.Add<HeightMapRenderer>();
-            var generator = water.Add<jalteren.DepthMap.HeightMapGenerator>();
+            var generator = water.Add<jalteren.DepthMap.HeightMapGenerator>(g => g.HeightTexture = new Texture2D(256, 256) { name = "Water height" });
             water.Add<LoadRenderTexture>(l => { l.HeightMapRenderer = depth; l.RenderTexturePath = "WaterDepth"; });
 
             var demos = Go("Demos").transform;

@@ -22,7 +22,7 @@ namespace Host
             {
                 var button = Button("Level" + i, content).gameObject;
                 ((RectTransform)button.transform).anchoredPosition = new Vector2(300 * i, 200 + 100 * (i % 2));
-                Label("Label", button.transform);
+                Label("Label", button.transform).gameObject.Add<TextLocalizator>();
                 Go("WayToNext", button.transform, true);
                 button.Add<Animator>();
                 button.Add<UIButtonLevelInfo>(l => l.Set("level", new LevelDescriptor(i, "Level", 0, 1)));
@@ -53,7 +53,7 @@ namespace Host
             }), true).GetComponent<UIHeroAbilityDescription>();
             info.Set("_level", new LevelDescriptor(0, "Level", 0, 1))
                 .Set("_levelsInfo", Data.Levels)
-                .Set("_title", Label("Title", card))
+                .Set("_title", Label("Title", card).gameObject.Add<TextLocalizator>(l => l.Set("_dynamic", true)).GetComponent<Text>())
                 .Set("_levelImage", Go("Preview", card, true).Add<RawImage>())
                 .Set("_labelCost", Label("Cost", card))
                 .Set("_labelReward", Label("Reward", card))

@@ -57,6 +57,9 @@ namespace Host
             Go("LocalTimersManager").Add<LocalTimersManager>();
             Go("GUIEvents").Add<GUIEvents>();
             Go("SceneLoader").Add<SceneLoader>();
+            var boxes = Go("UIMessageBoxManager", null, true);
+            boxes.Add<Canvas>();
+            boxes.Add<UIMessageBoxManager>(m => { m.prefab = Data.MessageBox; m.boxesPivot = boxes.transform; });
             Go("Infos").Add<Infos>(i =>
             {
                 i.levelsInfo = Data.Levels;
@@ -81,15 +84,14 @@ namespace Host
         internal static void Indicator(string id, Transform parent)
         {
             var go = Go(id + "Indicator", parent, true);
-            Label(id, go.transform);
-            go.Add<UIResourceIndicator>(i => i.id = id);
+            var label = Label(id, go.transform);
+            go.Add<UIResourceIndicator>(i => { i.id = id; i.valueText = label; });
         }
 
         static void Map()
         {
             var canvas = Canvas();
             Managers();
-            Go("UIMessageBoxManager").Add<UIMessageBoxManager>(m => m.boxesPivot = canvas);
             canvas.gameObject.Add<AnyButtonSound>(s => s.soundDown = Data.ButtonClip);
             Go("Music").Add<Audible>(a => { a.audios = new[] { Data.MusicClip }; a.type = Audible.AudioType.Music; a.loop = true; });
             var top = Go("TopBar", canvas, true).transform;

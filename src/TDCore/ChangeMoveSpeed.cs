@@ -34,7 +34,7 @@ namespace TDCore {
 		}
 
 		public void ApplyLevel(int level) {
-			upgradeIndex = Mathf.Clamp(level - 1, 0, upgrades.Length - 1);
+			upgradeIndex = Mathf.Clamp(level, 0, upgrades.Length - 1);
 		}
 
 		[Serializable]

@@ -47,7 +47,7 @@ namespace TDCore
 					int curEnergy = Singleton<ResourcesManager>.Instance.GetAmount(GameResource.Id.Energy.ToString());
 					int increaseAmount = Mathf.FloorToInt(currentTimer.timeGone / currentTimer.duration);
 
-					IncreaseEnergy(Mathf.Min(maxEnergy - curEnergy, increaseAmount));
+					IncreaseEnergy(Mathf.Clamp(maxEnergy - curEnergy, 0, increaseAmount));
 
 					AddTimer();
 				}

@@ -26,11 +26,6 @@ namespace TDCore
                 this.id = id;
                 this.amount = amount;
             }
-
-            public override string ToString()
-            {
-                return id + " " + amount;
-            }
         }
 
         [Serializable]
@@ -68,11 +63,6 @@ namespace TDCore
         {
             get { return amount; }
             set { amount = Math.Min(value, range.max); }
-        }
-
-        public override string ToString()
-        {
-            return string.Format("{0}: {1}/{2}", id, amount, range.max);
         }
     }
 }

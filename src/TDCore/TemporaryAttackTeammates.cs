@@ -4,6 +4,8 @@ namespace TDCore
 {
     public class TemporaryAttackTeammates : TemporaryModifier
     {
+        private string _team;
+
         protected override void Activate()
         {
             if (BattleManager.Instance == null)
@@ -14,6 +16,7 @@ namespace TDCore
                 move.CurrentMode = Move.Mode.Stop;
             }
 
+            _team = tag;
             if (BattleManager.Instance)
                 BattleManager.Instance.InverseTeam(gameObject);
         }
@@ -27,7 +30,11 @@ namespace TDCore
             }
 
             if (BattleManager.Instance)
-                BattleManager.Instance.InverseTeam(gameObject);
+            {
+                // Back to the side it had before (InverseTeam again would go on to the next side).
+                BattleManager.Instance.GetTeam(tag).Remove(gameObject);
+                BattleManager.Instance.ProcessUnitSpawn(gameObject, _team, false);
+            }
         }
     }
 }

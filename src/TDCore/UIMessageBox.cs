@@ -1,9 +1,7 @@
 /*
  * A message box: a title, a body and a row of buttons. Its texts are phrase ids, translated through
  * Localization (an id with no phrase is shown as it is). Each button closes the box and then runs
- * its action; a box given no button by the end of its first frame gets the OK button. The parts
- * come from the prefab's fields; any that is empty is built in code (texts "Title" and "Body",
- * buttons with a "Label" text).
+ * its action; a box given no button by the end of its first frame gets the OK button.
  */
 using System;
 using UnityEngine;
@@ -26,21 +24,10 @@ namespace TDCore
         public Text body;
         [Tooltip("template of a button: a Button with a Text among its children (may be an inactive child)")]
         public Button buttonPrefab;
-        [Tooltip("parent of the buttons; the box itself when empty")]
         public Transform buttonsPivot;
 
         private Content _content = new Content();
         private int _buttonsCount;
-
-        private void Awake()
-        {
-            if (title == null)
-                title = NewText("Title", transform);
-            if (body == null)
-                body = NewText("Body", transform);
-            if (buttonsPivot == null)
-                buttonsPivot = transform;
-        }
 
         private void Start()
         {
@@ -51,19 +38,19 @@ namespace TDCore
         public UIMessageBox Build(Content content)
         {
             _content = content ?? new Content();
-            title.text = Translate(_content.title);
+            title.text = Localization.Translate(_content.title);
             return Body(_content.body, true);
         }
 
         public UIMessageBox Body(string text, bool translate)
         {
-            body.text = translate ? Translate(text) : text ?? string.Empty;
+            body.text = translate ? Localization.Translate(text) : text ?? string.Empty;
             return this;
         }
 
         public UIMessageBox ButtonAdd(string label, UnityAction action, bool translate)
         {
-            return AddButton("Button" + label, translate ? Translate(label) : label ?? string.Empty, action);
+            return AddButton("Button" + label, translate ? Localization.Translate(label) : label ?? string.Empty, action);
         }
 
         /// <summary>
@@ -71,25 +58,13 @@ namespace TDCore
         /// </summary>
         public UIMessageBox ButtonOk(string label, UnityAction action)
         {
-            return AddButton("ButtonOk", Translate(string.IsNullOrEmpty(label) ? _content.ok : label), action);
+            return AddButton("ButtonOk", Localization.Translate(string.IsNullOrEmpty(label) ? _content.ok : label), action);
         }
 
         private UIMessageBox AddButton(string objectName, string label, UnityAction action)
         {
-            Button button;
-            if (buttonPrefab != null)
-            {
-                button = Instantiate(buttonPrefab, buttonsPivot, false);
-                button.gameObject.SetActive(true);
-            }
-            else
-            {
-                var go = new GameObject();
-                go.transform.SetParent(buttonsPivot, false);
-                go.AddComponent<Image>();
-                button = go.AddComponent<Button>();
-                NewText("Label", go.transform);
-            }
+            var button = Instantiate(buttonPrefab, buttonsPivot, false);
+            button.gameObject.SetActive(true);
             button.name = objectName;
 
             var text = button.GetComponentInChildren<Text>(true);
@@ -107,25 +82,6 @@ namespace TDCore
             Destroy(gameObject);
             if (action != null)
                 action();
-        }
-
-        private static Text NewText(string name, Transform parent)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<Text>();
-        }
-
-        private static string Translate(string phraseId)
-        {
-            if (string.IsNullOrEmpty(phraseId))
-                return string.Empty;
-
-            string translation;
-            var localization = Localization.Instance;
-            return localization != null && localization.phrases != null && localization.phrases.TryGetValue(phraseId, out translation)
-                ? translation
-                : phraseId;
         }
     }
 }

@@ -1,7 +1,7 @@
 /*
- * Shows message boxes: Build places a copy of the box prefab (or a plain box built in code when
- * there is none) under boxesPivot and fills it from a Content. The Build* shortcuts show the
- * game's common notices, whose texts are phrase ids of the Phrases table.
+ * Shows message boxes: Build places a copy of the box prefab under boxesPivot and fills it from a
+ * Content. The Build* shortcuts show the game's common notices, whose texts are phrase ids of the
+ * Phrases table.
  */
 using UnityEngine;
 
@@ -9,9 +9,8 @@ namespace TDCore
 {
     public class UIMessageBoxManager : Singleton<UIMessageBoxManager>
     {
-        [Tooltip("the box to show; a plain one is built in code when empty")]
         public UIMessageBox prefab;
-        [Tooltip("where the boxes are placed (a canvas); this object when empty")]
+        [Tooltip("where the boxes are placed (a canvas)")]
         public Transform boxesPivot;
 
         public UIMessageBox.Content coinsNotEnough = new UIMessageBox.Content { title = "CoinsNotEnough", body = "CoinsNotEnough_desc" };
@@ -21,18 +20,8 @@ namespace TDCore
 
         public UIMessageBox Build(UIMessageBox.Content content)
         {
-            Transform parent = boxesPivot ? boxesPivot : transform;
-            UIMessageBox box;
-            if (prefab != null)
-            {
-                box = Instantiate(prefab, parent, false);
-                box.gameObject.SetActive(true);
-            }
-            else
-            {
-                box = new GameObject("UIMessageBox").AddComponent<UIMessageBox>();
-                box.transform.SetParent(parent, false);
-            }
+            var box = Instantiate(prefab, boxesPivot, false);
+            box.gameObject.SetActive(true);
             box.transform.SetAsLastSibling();
             return box.Build(content);
         }

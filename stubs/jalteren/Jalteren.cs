@@ -25,39 +25,21 @@ namespace jalteren.WaterShader
 
 namespace jalteren.DepthMap
 {
-    /// <summary>Renders the scene depth into a height texture: here makes an empty RenderTexture at Start if it has none, and announces it.</summary>
+    /// <summary>Renders the scene depth into a height texture: here a holder of the texture it was given (nothing renders).</summary>
     public class HeightMapRenderer : MonoBehaviour
     {
-        public int TextureSize = 256;
         [SerializeField] RenderTexture heightTexture;
         public event Action<RenderTexture> NewTextureCreated;
 
         public RenderTexture HeightTexture { get => heightTexture; set => heightTexture = value; }
-
-        void Start() { if (heightTexture == null) Render(); }
-
-        public void Render()
-        {
-            heightTexture = new RenderTexture(TextureSize, TextureSize, 0) { name = name + " height" };
-            NewTextureCreated?.Invoke(heightTexture);
-        }
     }
 
-    /// <summary>Generates a height map from the scene: here makes a blank Texture2D at Start if it has none, and announces it.</summary>
+    /// <summary>Generates a height map from the scene: here a holder of the texture it was given (nothing generates).</summary>
     public class HeightMapGenerator : MonoBehaviour
     {
-        public int TextureSize = 256;
         [SerializeField] Texture2D heightTexture;
         public event Action<Texture2D> NewTextureCreated;
 
         public Texture2D HeightTexture { get => heightTexture; set => heightTexture = value; }
-
-        void Start() { if (heightTexture == null) Generate(); }
-
-        public void Generate()
-        {
-            heightTexture = new Texture2D(TextureSize, TextureSize) { name = name + " height" };
-            NewTextureCreated?.Invoke(heightTexture);
-        }
     }
 }

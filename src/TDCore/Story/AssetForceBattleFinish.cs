@@ -6,22 +6,17 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Playables;
 
-namespace TDCore.Story
-{
-    public class AssetForceBattleFinish : PlayableAsset
-    {
-        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
-        {
-            return ScriptPlayable<Behaviour>.Create(graph);
-        }
+namespace TDCore.Story {
+	public class AssetForceBattleFinish : PlayableAsset {
+		public override Playable CreatePlayable(PlayableGraph graph, GameObject owner) {
+			return ScriptPlayable<Behaviour>.Create(graph);
+		}
 
-        private class Behaviour : PlayableBehaviour
-        {
-            public override void OnBehaviourPlay(Playable playable, FrameData info)
-            {
-                if (NetworkServer.active && BattleManager.Instance)
-                    BattleManager.Instance.ForceFinish();
-            }
-        }
-    }
+		private class Behaviour : PlayableBehaviour {
+			public override void OnBehaviourPlay(Playable playable, FrameData info) {
+				if (NetworkServer.active && BattleManager.Instance)
+					BattleManager.Instance.ForceFinish();
+			}
+		}
+	}
 }

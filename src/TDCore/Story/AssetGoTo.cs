@@ -6,30 +6,25 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Playables;
 
-namespace TDCore.Story
-{
-    public class AssetGoTo : PlayableAsset
-    {
-        public float targetTime;
+namespace TDCore.Story {
+	public class AssetGoTo : PlayableAsset {
+		public float targetTime;
 
-        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
-        {
-            var playable = ScriptPlayable<Behaviour>.Create(graph);
-            playable.GetBehaviour().asset = this;
-            playable.GetBehaviour().story = owner ? owner.GetComponent<StoryController>() : null;
-            return playable;
-        }
+		public override Playable CreatePlayable(PlayableGraph graph, GameObject owner) {
+			var playable = ScriptPlayable<Behaviour>.Create(graph);
+			playable.GetBehaviour().asset = this;
+			playable.GetBehaviour().story = owner ? owner.GetComponent<StoryController>() : null;
+			return playable;
+		}
 
-        private class Behaviour : PlayableBehaviour
-        {
-            public AssetGoTo asset;
-            public StoryController story;
+		private class Behaviour : PlayableBehaviour {
+			public AssetGoTo asset;
+			public StoryController story;
 
-            public override void OnBehaviourPlay(Playable playable, FrameData info)
-            {
-                if (story && NetworkServer.active)
-                    story.ShiftTime(asset.targetTime - story.StoryTime);
-            }
-        }
-    }
+			public override void OnBehaviourPlay(Playable playable, FrameData info) {
+				if (story && NetworkServer.active)
+					story.ShiftTime(asset.targetTime - story.StoryTime);
+			}
+		}
+	}
 }

@@ -43,7 +43,7 @@ namespace UnityEngine.Networking
             NetworkServer.SpawnObjects();
             int session = ++m_Session;
             StartCoroutine(ServerUpdate(session));
-            if (matchInfo != null && NetworkMatch.opponentJoins) StartCoroutine(OpponentJoins(matchInfo, session));
+            if (matchInfo != null) StartCoroutine(OpponentJoins(matchInfo, session));
             return true;
         }
 

@@ -41,10 +41,9 @@ namespace UnityEngine.Networking.Match
         public delegate void BasicResponseDelegate(bool success, string extendedInfo);
         public delegate void DataResponseDelegate<T>(bool success, string extendedInfo, T responseData);
 
-        // The stand-in opponent: whether it joins a hosted match, and how long (real time) it takes to find it.
-        internal static bool opponentJoins = true;
-        internal static float opponentDelay = 0.5f;
-        internal static string opponentName = "Rival";
+        // The stand-in opponent, which joins a hosted match: how long (real time) it takes to find it.
+        internal const float opponentDelay = 0.5f;
+        internal const string opponentName = "Rival";
 
         class Entry
         {

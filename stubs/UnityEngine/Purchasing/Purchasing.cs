@@ -23,10 +23,6 @@ namespace UnityEngine.Purchasing
     {
         internal Product(ProductDefinition definition) { this.definition = definition; }
         public ProductDefinition definition { get; private set; }
-        public bool availableToPurchase => CodelessIAPStoreListener.paidForTests;
-        public string transactionID { get; internal set; }
-        public string receipt { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
     public interface IStoreExtension { }
@@ -55,10 +51,7 @@ namespace UnityEngine.Purchasing
     public class CodelessIAPStoreListener : IStoreController, IExtensionProvider,
         IAppleExtensions, IMicrosoftExtensions, ISamsungAppsExtensions, IMoolahExtension, IGooglePlayStoreExtensions
     {
-        /// <summary>Tests only: when true the store takes payment and purchases succeed. Nothing in src, stubs or host sets it.</summary>
-        internal static bool paidForTests;
         static CodelessIAPStoreListener instance;
-        static int transactions;
         readonly Dictionary<string, Product> products = new Dictionary<string, Product>();
         internal readonly List<IAPButton> buttons = new List<IAPButton>();
 
@@ -82,18 +75,8 @@ namespace UnityEngine.Purchasing
             foreach (var b in buttons.ToArray())
             {
                 if (!b || b.productId != id) continue;
-                if (paidForTests)
-                {
-                    product.transactionID = "test-" + (++transactions);
-                    product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\"}";
-                    Debug.Log("Purchase complete: " + id);
-                    b.onPurchaseComplete.Invoke(product);
-                }
-                else
-                {
-                    Debug.Log("Purchase failed: " + id + " (" + PurchaseFailureReason.PurchasingUnavailable + ")");
-                    b.onPurchaseFailed.Invoke(product, PurchaseFailureReason.PurchasingUnavailable);
-                }
+                Debug.Log("Purchase failed: " + id + " (" + PurchaseFailureReason.PurchasingUnavailable + ")");
+                b.onPurchaseFailed.Invoke(product, PurchaseFailureReason.PurchasingUnavailable);
             }
         }
         public void ConfirmPendingPurchase(Product product) { }
