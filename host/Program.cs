@@ -67,7 +67,8 @@ namespace Host
                 case "tap": Pointer.Tap(new Vector3(f(1), 0, f(2))); break;
                 case "drag": Pointer.Drag(new Vector3(f(1), 0, f(2)), new Vector3(f(3), 0, f(4))); break;
                 case "pinch":
-                    Pointer.Pinch(new Vector3(f(1) - f(3) / 2, 0, f(2)), new Vector3(f(1) + f(3) / 2, 0, f(2)), new Vector3(f(1) - f(4) / 2, 0, f(2)), new Vector3(f(1) + f(4) / 2, 0, f(2)));
+                    Vector3 centre = new Vector3(f(1), 0, f(2)), from = new Vector3(f(3) / 2, 0, 0), to = new Vector3(f(4) / 2, 0, 0);
+                    Pointer.Pinch(centre - from, centre + from, centre - to, centre + to);
                     if (Camera.main != null) Console.WriteLine("Camera: " + Camera.main.transform.position);
                     break;
                 case "online":

@@ -15,7 +15,6 @@ namespace Firebase.Auth
     {
         internal readonly string email, password;
         internal Credential(string email, string password) { this.email = email; this.password = password; }
-        public string Provider => "password";
     }
 
     public static class EmailAuthProvider

@@ -95,19 +95,10 @@ namespace Firebase.Database
     {
         internal DatabaseReference(string[] path) : base(path) { }
         public string Key => path.Length == 0 ? null : path[path.Length - 1];
-        public DatabaseReference Parent => path.Length == 0 ? null : new DatabaseReference(path.Take(path.Length - 1).ToArray());
-        public DatabaseReference Root => new DatabaseReference(new string[0]);
         public DatabaseReference Child(string pathString) => new DatabaseReference(path.Concat(DatabaseStore.Split(pathString)).ToArray());
 
-        static JToken ToToken(object value) => value == null ? null : value as JToken ?? JToken.FromObject(value);
         FirebaseTask Write(Action a) => StandInNet.Run(DatabaseStore.NetworkError, a);
         public FirebaseTask SetRawJsonValueAsync(string json) => Write(() => DatabaseStore.Set(path, JToken.Parse(json)));
-        public FirebaseTask SetValueAsync(object value) => Write(() => DatabaseStore.Set(path, ToToken(value)));
-        public FirebaseTask RemoveValueAsync() => Write(() => DatabaseStore.Set(path, null));
-        public FirebaseTask UpdateChildrenAsync(IDictionary<string, object> update) => Write(() =>
-        {
-            foreach (var kv in update) DatabaseStore.Set(path.Concat(DatabaseStore.Split(kv.Key)).ToArray(), ToToken(kv.Value));
-        });
     }
 
     public class DataSnapshot
@@ -122,8 +113,6 @@ namespace Firebase.Database
         public DatabaseReference Reference { get; }
         public bool Exists => data != null;
         public object Value => ToValue(data);
-        public long ChildrenCount => (data as JObject)?.Count ?? 0;
-        public bool HasChild(string path) => Child(path).Exists;
         public DataSnapshot Child(string path)
         {
             var segments = DatabaseStore.Split(path);

@@ -4,15 +4,12 @@ using System;
 namespace UnityEngine.AI
 {
     public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
-    public enum ObstacleAvoidanceType { NoObstacleAvoidance, LowQualityObstacleAvoidance, MedQualityObstacleAvoidance, GoodQualityObstacleAvoidance, HighQualityObstacleAvoidance }
 
     public sealed class NavMeshPath
     {
         internal Vector3[] m_Corners = new Vector3[0];
         public Vector3[] corners { get { return (Vector3[])m_Corners.Clone(); } }
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-        public int GetCornersNonAlloc(Vector3[] results) { int n = Math.Min(results.Length, m_Corners.Length); Array.Copy(m_Corners, results, n); return n; }
-        public void ClearCorners() { m_Corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
     }
 
     public struct NavMeshHit
@@ -53,7 +50,6 @@ namespace UnityEngine.AI
         public bool autoBraking = true, autoRepath = true, autoTraverseOffMeshLink = true;
         public bool updatePosition = true, updateRotation = true, updateUpAxis = true;
         public int avoidancePriority = 50, areaMask = NavMesh.AllAreas, agentTypeID;
-        public ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
         [NonSerialized] Vector3 m_Destination;
         [NonSerialized] Vector3? m_Next;
         [NonSerialized] bool m_HasPath;
@@ -62,12 +58,8 @@ namespace UnityEngine.AI
         Vector3 Position { get { if (updatePosition) return transform.position; if (!m_Next.HasValue) m_Next = transform.position; return m_Next.Value; } }
 
         public bool isOnNavMesh { get { return enabled && gameObject.activeInHierarchy; } }
-        public bool hasPath { get { return m_HasPath; } }
         public bool pathPending { get { return false; } }
-        public bool isPathStale { get { return false; } }
-        public NavMeshPathStatus pathStatus { get { return m_HasPath ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid; } }
         public Vector3 destination { get { return m_HasPath ? m_Destination : Position; } set { SetDestination(value); } }
-        public Vector3 steeringTarget { get { return destination; } }
         public Vector3 nextPosition
         {
             get { return Position; }
@@ -104,7 +96,6 @@ namespace UnityEngine.AI
         }
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path) { return NavMesh.CalculatePath(Position, targetPosition, areaMask, path); }
         public void ResetPath() { m_HasPath = false; }
-        public bool Warp(Vector3 newPosition) { m_Next = newPosition; transform.position = newPosition; m_HasPath = false; return true; }
         public void Move(Vector3 offset) { nextPosition = Position + offset; }
 
         void Update()

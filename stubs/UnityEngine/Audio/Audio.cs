@@ -20,7 +20,6 @@ namespace UnityEngine
         [SerializeField] AudioClip m_Clip;
         [SerializeField] float m_Volume = 1, m_Pitch = 1;
         public bool loop, mute, playOnAwake = true, ignoreListenerPause;
-        [Range(0, 1)] public float spatialBlend;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
 
         float m_Time;
@@ -35,7 +34,6 @@ namespace UnityEngine
         public void Play() { if (!m_Clip || !isActiveAndEnabled) return; if (m_Time >= m_Clip.length) m_Time = 0; playing = true; pausedByCall = false; Debug.Log("Audio: playing " + m_Clip.name); }
         public void Stop() { playing = pausedByCall = false; m_Time = 0; }
         public void Pause() { if (playing) pausedByCall = true; }
-        public void UnPause() { pausedByCall = false; }
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1);
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
 
@@ -90,6 +88,5 @@ namespace UnityEngine.Audio
     public class AudioMixerSnapshot : Object
     {
         public AudioMixer audioMixer { get; internal set; }
-        public void TransitionTo(float timeToReach) => audioMixer?.TransitionToSnapshots(new[] { this }, new[] { 1f }, timeToReach);
     }
 }

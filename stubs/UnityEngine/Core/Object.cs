@@ -7,7 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
@@ -18,10 +17,8 @@ namespace UnityEngine
         string m_Name = "";
         [NonSerialized] internal bool m_Destroyed;
         [NonSerialized] internal bool m_DestroyQueued;
-        public HideFlags hideFlags;
 
         public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
-        public int GetInstanceID() { return m_InstanceId; }
         public override int GetHashCode() { return m_InstanceId; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && IsNull(this); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -86,7 +83,6 @@ namespace UnityEngine
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy { get { return m_ActiveSelf && !m_Destroyed && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); } }
-        public bool isStatic { get; set; }
         public SceneManagement.Scene scene { get { return new SceneManagement.Scene(transform.root.gameObject.m_Scene); } }
 
         public void SetActive(bool value)
@@ -172,8 +168,6 @@ namespace UnityEngine
             }
             return Engine.ActiveGameObjects().FirstOrDefault(g => g.name == name);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return Engine.ActiveGameObjects().FirstOrDefault(g => g.m_Tag == tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.ActiveGameObjects().Where(g => g.m_Tag == tag).ToArray(); }
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
@@ -235,8 +229,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
-        public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -255,7 +247,6 @@ namespace UnityEngine
         public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
 
         public void Invoke(string methodName, float time) { Coroutines.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Coroutines.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Coroutines.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Coroutines.CancelInvoke(this, methodName); }
         public bool IsInvoking() { return Coroutines.IsInvoking(this, null); }

@@ -28,9 +28,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return s_UnscaledDelta; } }
         public static float realtimeSinceStartup { get { return s_Unscaled; } }
         public static float fixedTime { get { return s_FixedTime; } }
-        public static float fixedUnscaledTime { get { return s_FixedTime; } }
         public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoad; } }
-        public static bool inFixedTimeStep { get { return s_InFixed; } }
 
         internal static void BeginFrame(float unscaled)
         {
@@ -53,7 +51,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         static void Write(string prefix, object message) { Console.Out.WriteLine(prefix + (message ?? "Null")); }
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
@@ -90,17 +87,11 @@ namespace UnityEngine
                 return s_Path;
             }
         }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static string version { get { return "1.0"; } }
         public static string identifier { get { return "com.tdgame.td"; } }
-        public static string productName { get { return "TD"; } }
-        public static string unityVersion { get { return "2017.4.0f1"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static bool isFocused { get { return true; } }
         public static bool runInBackground { get; set; }
         static int s_FrameRate = -1;
         public static int targetFrameRate { get { return s_FrameRate; } set { s_FrameRate = value; Debug.Log("Application.targetFrameRate = " + value); } }
@@ -136,9 +127,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
         public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values)); }
     }
 
@@ -187,11 +175,6 @@ namespace UnityEngine
             var o = JsonConvert.DeserializeObject(json, type, s_Settings);
             (o as ISerializationCallbackReceiver)?.OnAfterDeserialize();
             return o;
-        }
-        public static void FromJsonOverwrite(string json, object target)
-        {
-            JsonConvert.PopulateObject(json, target, s_Settings);
-            (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
     }
 

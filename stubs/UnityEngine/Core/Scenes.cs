@@ -81,7 +81,6 @@ namespace UnityEngine
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Progress; } }
         public bool allowSceneActivation = true;
-        public int priority;
         public event Action<AsyncOperation> completed;
         internal void Complete() { m_Progress = 1f; m_Done = true; completed?.Invoke(this); }
     }
@@ -100,7 +99,6 @@ namespace UnityEngine.SceneManagement
         public string path { get { return m_Data == null ? null : "Assets/Scenes/" + m_Data.name + ".unity"; } }
         public int buildIndex { get { return m_Data?.buildIndex ?? -1; } }
         public bool isLoaded { get { return m_Data != null && m_Data.loaded; } }
-        public int rootCount { get { return m_Data?.roots.Count ?? 0; } }
         public bool IsValid() { return m_Data != null; }
         public GameObject[] GetRootGameObjects() { return m_Data == null ? new GameObject[0] : m_Data.roots.Select(t => t.gameObject).ToArray(); }
         public static bool operator ==(Scene a, Scene b) { return a.m_Data == b.m_Data; }
@@ -172,7 +170,6 @@ namespace UnityEngine.SceneManagement
             Scenes.Queue(() => { if (scene.Data.loaded) Scenes.Unload(scene.Data); op.Complete(); });
             return op;
         }
-        public static bool UnloadScene(string name) { var s = GetSceneByName(name); if (!s.isLoaded) return false; Scenes.Unload(s.Data); return true; }
 
         internal static void RaiseLoaded(SceneData s, LoadSceneMode mode) { sceneLoaded?.Invoke(new Scene(s), mode); }
         internal static void RaiseUnloaded(SceneData s) { sceneUnloaded?.Invoke(new Scene(s)); }

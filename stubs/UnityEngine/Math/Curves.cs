@@ -31,8 +31,6 @@ namespace UnityEngine
             var list = keys.ToList(); int i = list.FindIndex(k => k.time > key.time); if (i < 0) i = list.Count;
             list.Insert(i, key); keys = list.ToArray(); return i;
         }
-        public int MoveKey(int index, Keyframe key) { RemoveKey(index); return AddKey(key); }
-        public void RemoveKey(int index) { var list = keys.ToList(); list.RemoveAt(index); keys = list.ToArray(); }
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {

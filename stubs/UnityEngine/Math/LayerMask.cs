@@ -14,7 +14,6 @@ namespace UnityEngine
             "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "ReflectionOnly", "" };
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] : "";
         public static int NameToLayer(string name)
         {
             if (!string.IsNullOrEmpty(name)) for (int i = 0; i < 32; i++) if (names[i] == name) return i;

@@ -38,7 +38,6 @@ namespace UnityEngine.Networking
         public short playerControllerId => m_PlayerId;
         public NetworkConnection connectionToServer => m_ToServer;
         public NetworkConnection connectionToClient => m_ToClient;
-        public NetworkConnection clientAuthorityOwner => m_Owner;
         public bool serverOnly { get { return m_ServerOnly; } set { m_ServerOnly = value; } }
         public bool localPlayerAuthority { get { return m_LocalPlayerAuthority; } set { m_LocalPlayerAuthority = value; } }
 

@@ -108,10 +108,6 @@ namespace UnityEngine.Networking.Match
             }, callback);
         }
 
-        public Coroutine DestroyMatch(NetworkID netId, int requestDomain, BasicResponseDelegate callback)
-        {
-            return Request(() => s_Matches.RemoveAll(m => m.id == netId) > 0 ? null : "Match not found", callback);
-        }
 
         public Coroutine DropConnection(NetworkID netId, NodeID dropNodeId, int requestDomain, BasicResponseDelegate callback)
         {

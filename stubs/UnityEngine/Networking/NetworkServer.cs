@@ -30,7 +30,6 @@ namespace UnityEngine.Networking
         public int connectionId = -1;
         public bool isReady;
         public string address;
-        public float lastMessageTime;
         readonly List<PlayerController> m_PlayerControllers = new List<PlayerController>();
         public List<PlayerController> playerControllers => m_PlayerControllers;
         public bool isConnected { get; internal set; }
@@ -296,16 +295,5 @@ namespace UnityEngine.Networking
         }
 
         internal static void Shutdown() { s_LocalPlayers.Clear(); ready = false; readyConnection = null; objects.Clear(); }
-    }
-
-    // What Unity's build-time scene post-processing did: NetworkIdentity objects of a scene start disabled until a server spawns them.
-    // The host may call this for a freshly built scene's roots before its objects awake.
-    internal static class NetworkScenePostProcess
-    {
-        internal static void OnPostProcessScene(IEnumerable<GameObject> roots)
-        {
-            var ids = roots.SelectMany(r => r.GetComponentsInChildren<NetworkIdentity>()).Where(uv => uv.GetComponent<NetworkManager>() == null).ToArray();
-            foreach (var uv in ids) { uv.m_SceneObject = true; uv.gameObject.SetActive(false); }
-        }
     }
 }

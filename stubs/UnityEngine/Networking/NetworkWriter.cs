@@ -88,11 +88,6 @@ namespace UnityEngine.Networking
             return NetworkServer.active ? NetworkServer.FindLocalObject(id) : ClientScene.FindLocalObject(id);
         }
 
-        public NetworkIdentity ReadNetworkIdentity()
-        {
-            var go = ReadGameObject();
-            return go != null ? go.GetComponent<NetworkIdentity>() : null;
-        }
 
     }
 

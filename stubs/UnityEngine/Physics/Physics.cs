@@ -15,7 +15,6 @@ namespace UnityEngine
         public Bounds bounds { get { var b = new Bounds(Corners()[0], Vector3.zero); foreach (var p in Corners()) b.Encapsulate(p); return b; } }
         /// <summary>The point of the shape nearest to p (p itself when inside).</summary>
         public Vector3 ClosestPoint(Vector3 p) { return Closest(p); }
-        public Vector3 ClosestPointOnBounds(Vector3 p) { return bounds.ClosestPoint(p); }
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default(RaycastHit);
@@ -167,10 +166,6 @@ namespace UnityEngine
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Candidates(layerMask, queryTriggerInteraction).Where(c => (c.Closest(position) - position).sqrMagnitude <= radius * radius).ToArray();
-        }
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return OverlapSphere(position, radius, layerMask, queryTriggerInteraction).Length > 0;
         }
 
         /// <summary>All hits along the ray, nearest first.</summary>

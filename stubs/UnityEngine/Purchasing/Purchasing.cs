@@ -59,7 +59,6 @@ namespace UnityEngine.Purchasing
         public IStoreController StoreController => this;
         public IExtensionProvider ExtensionProvider => this;
 
-        public bool HasProductInCatalog(string productID) => !string.IsNullOrEmpty(productID);
         public Product GetProduct(string productID)
         {
             if (string.IsNullOrEmpty(productID)) return null;

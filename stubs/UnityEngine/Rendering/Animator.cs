@@ -26,9 +26,7 @@ namespace UnityEngine
         [SerializeField] internal List<AnimatorControllerParameter> m_Parameters = new List<AnimatorControllerParameter>();
         [NonSerialized] readonly Dictionary<int, object> m_Values = new Dictionary<int, object>();
         [NonSerialized] readonly Dictionary<int, AnimatorControllerParameterType> m_Types = new Dictionary<int, AnimatorControllerParameterType>();
-        public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
-        public bool applyRootMotion;
         /// <summary>The state most recently passed to Play / CrossFade.</summary>
         internal string playingState { get; private set; }
 
@@ -77,6 +75,5 @@ namespace UnityEngine
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { playingState = stateName; }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { playingState = Shader.NameOf(stateNameHash); }
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1) { playingState = stateName; }
-        public void Rebind() { m_Values.Clear(); m_Types.Clear(); }
     }
 }

@@ -3,8 +3,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
 
     public static class SleepTimeout
     {
@@ -15,22 +13,15 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static float dpi { get; internal set; } = 320f;
         static int s_Sleep = SleepTimeout.SystemSetting;
         public static int sleepTimeout { get { return s_Sleep; } set { s_Sleep = value; Debug.Log("Screen.sleepTimeout = " + value); } }
-        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-        public static bool fullScreen = true;
-        public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
     }
 
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
         public bool orthographic;
-        public int cullingMask = -1;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public RenderTexture targetTexture;
         /// <summary>The viewport rectangle in normalized coordinates.</summary>
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
@@ -39,8 +30,6 @@ namespace UnityEngine
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
         public static Camera current { get { return null; } }
-        public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         public Rect pixelRect
         {
@@ -50,10 +39,7 @@ namespace UnityEngine
                 return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h);
             }
         }
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
         public float aspect { get { return m_Aspect > 0f ? m_Aspect : pixelRect.width / pixelRect.height; } set { m_Aspect = value; } }
-        public void ResetAspect() { m_Aspect = -1f; }
 
         /// <summary>Half the view's height at depth z in front of the camera.</summary>
         float HalfHeight(float z) { return orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
@@ -80,7 +66,6 @@ namespace UnityEngine
             return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
         }
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
         /// <summary>A ray from the near plane through the viewport point (x, y; z ignored).</summary>
         public Ray ViewportPointToRay(Vector3 position)
         {
@@ -117,16 +102,5 @@ namespace UnityEngine
             return planes;
         }
 
-        /// <summary>True when the box is inside or crosses every plane.</summary>
-        public static bool TestPlanesAABB(Plane[] planes, Bounds bounds)
-        {
-            foreach (var p in planes)
-            {
-                var n = p.normal;
-                var v = bounds.center + Vector3.Scale(bounds.extents, new Vector3(Mathf.Sign(n.x), Mathf.Sign(n.y), Mathf.Sign(n.z)));
-                if (p.GetDistanceToPoint(v) < 0f) return false;
-            }
-            return true;
-        }
     }
 }

@@ -31,9 +31,6 @@ namespace UnityEngine
 
         /// <summary>As in Unity, the first touch also drives the mouse (position and button 0).</summary>
         public static bool simulateMouseWithTouches = true;
-        public static bool multiTouchEnabled = true;
-        public static bool touchSupported { get { return true; } }
-        public static bool mousePresent { get { return false; } }
         public static int touchCount { get { return s_Touches.Count; } }
         public static Touch[] touches { get { return s_Touches.ToArray(); } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
@@ -46,12 +43,8 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return s_Held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
-        public static bool anyKey { get { return s_Held.Count > 0 || GetMouseButton(0) || GetMouseButton(1) || GetMouseButton(2); } }
-        public static bool anyKeyDown { get { return s_Down.Count > 0 || GetMouseButtonDown(0) || GetMouseButtonDown(1) || GetMouseButtonDown(2); } }
 
         // ---- fed by the host ----
-        /// <summary>Replaces the touches seen from now until EndFrame (phases as given).</summary>
-        internal static void SetTouches(params Touch[] touches) { s_Touches.Clear(); s_Touches.AddRange(touches); s_EndNextFrame.Clear(); }
 
         /// <summary>A finger goes down (phase Began this frame).</summary>
         internal static void TouchDown(int fingerId, Vector2 position)
@@ -81,17 +74,6 @@ namespace UnityEngine
             var t2 = s_Touches[i]; t2.phase = TouchPhase.Ended; s_Touches[i] = t2;
         }
 
-        /// <summary>Moves the mouse and sets a button's state; a release in the frame of the press shows next frame.</summary>
-        internal static void SetMouse(Vector3 position, bool down, int button = 0)
-        {
-            s_Mouse = position;
-            if (down && !s_MouseHeld[button]) { s_MouseHeld[button] = s_MouseDown[button] = true; s_MouseUpNextFrame[button] = false; }
-            else if (!down && s_MouseHeld[button])
-            {
-                if (s_MouseDown[button]) s_MouseUpNextFrame[button] = true;
-                else { s_MouseHeld[button] = false; s_MouseUp[button] = true; }
-            }
-        }
 
         /// <summary>The key is down for this frame (GetKeyDown, GetKey) and released the next (GetKeyUp).</summary>
         internal static void PressKey(KeyCode key)
@@ -100,12 +82,6 @@ namespace UnityEngine
             s_ReleaseNextFrame.Add(key);
         }
 
-        /// <summary>Holds or releases a key until changed.</summary>
-        internal static void SetKey(KeyCode key, bool held)
-        {
-            if (held) { if (s_Held.Add(key)) s_Down.Add(key); }
-            else if (s_Held.Remove(key)) s_Up.Add(key);
-        }
 
         /// <summary>Run by the engine after each frame (Engine.EndOfFrame): drops ended touches, turns Began/Moved into Stationary, clears Down/Up flags and applies deferred releases.</summary>
         internal static void EndFrame()

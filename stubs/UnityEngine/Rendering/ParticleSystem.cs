@@ -45,7 +45,6 @@ namespace UnityEngine
             public Color32 startColor { get; set; }
             public float rotation { get; set; }
             public Color32 GetCurrentColor(ParticleSystem system) { return startColor; }
-            public float GetCurrentSize(ParticleSystem system) { return startSize; }
         }
 
         public struct MainModule
@@ -55,14 +54,10 @@ namespace UnityEngine
             public float duration { get { return s.m_Duration; } set { s.m_Duration = value; } }
             public bool loop { get { return s.m_Loop; } set { s.m_Loop = value; } }
             public bool playOnAwake { get { return s.m_PlayOnAwake; } set { s.m_PlayOnAwake = value; } }
-            public MinMaxCurve startDelay { get { return s.m_StartDelay; } set { s.m_StartDelay = value; } }
             public MinMaxCurve startLifetime { get { return s.m_StartLifetime; } set { s.m_StartLifetime = value; } }
-            public MinMaxCurve startSpeed { get { return s.m_StartSpeed; } set { s.m_StartSpeed = value; } }
             public MinMaxCurve startSize { get { return s.m_StartSize; } set { s.m_StartSize = value; } }
             public MinMaxGradient startColor { get { return s.m_StartColor; } set { s.m_StartColor = value; } }
             public int maxParticles { get { return s.m_MaxParticles; } set { s.m_MaxParticles = Math.Max(0, value); } }
-            public float simulationSpeed { get { return s.m_SimulationSpeed; } set { s.m_SimulationSpeed = value; } }
-            public ParticleSystemSimulationSpace simulationSpace { get { return s.m_SimulationSpace; } set { s.m_SimulationSpace = value; } }
         }
 
         public struct EmissionModule
@@ -71,7 +66,6 @@ namespace UnityEngine
             internal EmissionModule(ParticleSystem system) { s = system; }
             public bool enabled { get { return s.m_EmissionEnabled; } set { s.m_EmissionEnabled = value; } }
             public MinMaxCurve rateOverTime { get { return s.m_RateOverTime; } set { s.m_RateOverTime = value; } }
-            public float rateOverTimeMultiplier { get { return s.m_RateOverTime.constant; } set { s.m_RateOverTime.constant = value; } }
         }
 
         public struct ColorOverLifetimeModule
@@ -101,10 +95,7 @@ namespace UnityEngine
         public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule(this); } }
         public bool isPlaying { get { return m_State == State.Playing; } }
         public bool isStopped { get { return m_State == State.Stopped; } }
-        public bool isPaused { get { return m_State == State.Paused; } }
-        public bool isEmitting { get { return m_State == State.Playing && m_Emitting; } }
         public float time { get { return m_Time; } set { m_Time = value; } }
-        public int particleCount { get { return m_Particles.Count; } }
         public bool IsAlive(bool withChildren = true) { return Systems(withChildren).Any(s => !s.isStopped || s.m_Particles.Count > 0); }
 
         IEnumerable<ParticleSystem> Systems(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }

@@ -13,7 +13,6 @@ namespace UnityEngine.Rendering
 namespace UnityEngine
 {
     public enum MotionVectorGenerationMode { Camera, Object, ForceNoMotion }
-    public enum LineAlignment { View, TransformZ }
 
     public class Renderer : Component
     {
@@ -27,10 +26,7 @@ namespace UnityEngine
         public LightProbeUsage lightProbeUsage = LightProbeUsage.BlendProbes;
         public ReflectionProbeUsage reflectionProbeUsage = ReflectionProbeUsage.BlendProbes;
         public MotionVectorGenerationMode motionVectorGenerationMode = MotionVectorGenerationMode.Object;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material sharedMaterial { get { return m_Materials.FirstOrDefault(); } set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; m_Instanced = false; } }
-        public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = (Material[])value.Clone(); m_Instanced = false; } }
         /// <summary>This renderer's own copy of its materials, made on first use.</summary>
         public Material material { get { return materials.FirstOrDefault(); } set { sharedMaterial = value; m_Instanced = true; } }
         public Material[] materials
@@ -58,12 +54,8 @@ namespace UnityEngine
         public bool useWorldSpace = true, loop;
         public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
         public Color startColor = Color.white, endColor = Color.white;
-        public LineAlignment alignment;
         public int positionCount { get { return m_Positions.Length; } set { Array.Resize(ref m_Positions, Math.Max(0, value)); } }
         public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
-        public void SetPositions(Vector3[] positions) { m_Positions = (Vector3[])positions.Clone(); }
-        public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Length); Array.Copy(m_Positions, positions, n); return n; }
     }
 
     public sealed class Mesh : Object
@@ -72,15 +64,6 @@ namespace UnityEngine
         public int[] triangles = new int[0];
         public Vector2[] uv = new Vector2[0];
         public Bounds bounds;
-        public int vertexCount { get { return vertices.Length; } }
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) { bounds = default(Bounds); return; }
-            var b = new Bounds(vertices[0], Vector3.zero);
-            foreach (var v in vertices) b.Encapsulate(v);
-            bounds = b;
-        }
-        public void RecalculateNormals() { }
         public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; bounds = default(Bounds); }
     }
 
@@ -98,9 +81,5 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawRay(Ray r) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }

@@ -27,20 +27,11 @@ namespace UnityEngine.Playables
         public PlayableAsset playableAsset { get => m_PlayableAsset; set { if (m_PlayableAsset != value) { DestroyGraph(); m_PlayableAsset = value; } } }
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
         public DirectorUpdateMode timeUpdateMode { get => m_UpdateMode; set => m_UpdateMode = value; }
-        public DirectorWrapMode extrapolationMode { get => m_WrapMode; set => m_WrapMode = value; }
-        public double initialTime { get => m_InitialTime; set => m_InitialTime = value; }
         public double time { get => m_Time; set => m_Time = value; }
         public double duration => m_PlayableAsset ? m_PlayableAsset.duration : 0;
         public PlayState state { get; private set; } = PlayState.Paused;
-        public PlayableGraph playableGraph => graph;
 
-        public void SetGenericBinding(Object key, Object value)
-        {
-            int i = m_BindingKeys.IndexOf(key);
-            if (i < 0) { m_BindingKeys.Add(key); m_BindingValues.Add(value); } else m_BindingValues[i] = value;
-        }
         public Object GetGenericBinding(Object key) { int i = m_BindingKeys.IndexOf(key); return i < 0 ? null : m_BindingValues[i]; }
-        public void ClearGenericBinding(Object key) { int i = m_BindingKeys.IndexOf(key); if (i >= 0) { m_BindingKeys.RemoveAt(i); m_BindingValues.RemoveAt(i); } }
 
         void Awake() { m_Time = lastEvaluated = m_InitialTime; if (m_PlayOnAwake && m_PlayableAsset) Play(); }
 
@@ -78,7 +69,6 @@ namespace UnityEngine.Playables
             m_Time = lastEvaluated = m_InitialTime;
             if (had) stopped?.Invoke(this);
         }
-        public void RebuildGraph() { DestroyGraph(); RebuildGraphIfNeeded(); }
 
         /// <summary>Evaluates the timeline at the current time: clips entered get OnBehaviourPlay, active ones PrepareFrame and ProcessFrame, clips left OnBehaviourPause.</summary>
         public void Evaluate()

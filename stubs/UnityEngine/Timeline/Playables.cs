@@ -45,8 +45,6 @@ namespace UnityEngine.Playables
         public bool IsPlaying() => IsValid() && data.playing;
         public void Play() { if (IsValid()) data.playing = true; }
         public void Stop() { if (IsValid()) data.playing = false; }
-        public int GetPlayableCount() => IsValid() ? data.nodes.Count : 0;
-        public string GetEditorName() => data?.name;
         public void Destroy()
         {
             if (!IsValid()) return;
@@ -156,7 +154,6 @@ namespace UnityEngine.Playables
         public float effectiveSpeed { get; internal set; }
         public EvaluationType evaluationType { get; internal set; }
         public bool seekOccurred { get; internal set; }
-        public bool timeLooped { get; internal set; }
         public PlayState effectivePlayState { get; internal set; }
     }
 

@@ -45,11 +45,9 @@ namespace UnityEngine.Timeline
         public double start { get => m_Start; set => m_Start = Math.Max(0, value); }
         public double duration { get => m_Duration; set => m_Duration = Math.Max(0, value); }
         public double end => m_Start + m_Duration;
-        public double clipIn { get => m_ClipIn; set => m_ClipIn = Math.Max(0, value); }
         public double timeScale { get => m_TimeScale; set => m_TimeScale = value > 0 ? value : 1; }
         public Object asset { get => m_Asset; set => m_Asset = value; }
         public string displayName { get => m_DisplayName; set => m_DisplayName = value; }
-        public TrackAsset parentTrack { get => m_ParentTrack; set => m_ParentTrack = value; }
         public double ToLocalTime(double time) => (time - m_Start) * m_TimeScale + m_ClipIn;
         public override string ToString() => displayName;
     }
@@ -61,9 +59,7 @@ namespace UnityEngine.Timeline
         [NonSerialized] internal TimelineAsset m_Timeline;
 
         public bool muted { get => m_Muted; set => m_Muted = value; }
-        public TimelineAsset timelineAsset => m_Timeline;
         public bool hasClips => m_Clips.Count > 0;
-        public bool isEmpty => !hasClips;
         public double start => hasClips ? m_Clips.Min(c => c.start) : 0;
         public double end => hasClips ? m_Clips.Max(c => c.end) : 0;
         public override double duration => end - start;
@@ -71,12 +67,6 @@ namespace UnityEngine.Timeline
 
         /// <summary>A clip of asset type T placed after the track's last clip, lasting the asset's duration (5 s if it has none).</summary>
         public TimelineClip CreateClip<T>() where T : ScriptableObject, IPlayableAsset => AddClip(ScriptableObject.CreateInstance<T>());
-        public TimelineClip CreateDefaultClip()
-        {
-            var type = GetType().GetCustomAttributes(typeof(TrackClipTypeAttribute), true).Cast<TrackClipTypeAttribute>().FirstOrDefault()?.inspectedType;
-            if (type == null) throw new InvalidOperationException(GetType().Name + " has no TrackClipType");
-            return AddClip((ScriptableObject)ScriptableObject.CreateInstance(type));
-        }
         TimelineClip AddClip(ScriptableObject asset)
         {
             var d = ((IPlayableAsset)asset).duration;
@@ -84,7 +74,6 @@ namespace UnityEngine.Timeline
             m_Clips.Add(clip);
             return clip;
         }
-        public bool DeleteClip(TimelineClip clip) => m_Clips.Remove(clip);
 
         public virtual Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount) => Playable.Create(graph, inputCount);
         public override Playable CreatePlayable(PlayableGraph graph, GameObject go) => Playable.Create(graph);
@@ -100,11 +89,6 @@ namespace UnityEngine.Timeline
         public ClipCaps clipCaps => ClipCaps.All;
         /// <summary>Ends with the last clip.</summary>
         public override double duration => m_Tracks.Count == 0 ? 0 : m_Tracks.Max(t => t.end);
-        public int rootTrackCount => m_Tracks.Count;
-        public int outputTrackCount => m_Tracks.Count;
-        public TrackAsset GetRootTrack(int index) => m_Tracks[index];
-        public TrackAsset GetOutputTrack(int index) => m_Tracks[index];
-        public IEnumerable<TrackAsset> GetRootTracks() => m_Tracks.ToArray();
         public IEnumerable<TrackAsset> GetOutputTracks() => m_Tracks.ToArray();
 
         public T CreateTrack<T>(string name) where T : TrackAsset, new() => (T)CreateTrack(typeof(T), null, name);
@@ -117,7 +101,6 @@ namespace UnityEngine.Timeline
             m_Tracks.Add(track);
             return track;
         }
-        public bool DeleteTrack(TrackAsset track) => m_Tracks.Remove(track);
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject go) => Playable.Create(graph);
     }

@@ -109,9 +109,6 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         private float m_MinValue, m_MaxValue = 1, m_Value;
         public SliderEvent onValueChanged = new SliderEvent();
-        public float minValue { get => m_MinValue; set { m_MinValue = value; this.value = m_Value; } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; this.value = m_Value; } }
-        public float normalizedValue { get => m_MaxValue == m_MinValue ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         public virtual float value
         {
             get => m_Value;
