@@ -605,13 +605,13 @@ public static class ExtensionTransform
         if (trans.parent == null)
             return globalRotation;
 
-        return globalRotation * Quaternion.Inverse(trans.parent.rotation);
+        return Quaternion.Inverse(trans.parent.rotation) * globalRotation;
     }
 
     [ContextMenu("CONTEXT/Transform/Random Rotation")]
     public static void RandomRotation(this Transform trans)
     {
-        trans.rotation = Quaternion.Euler(Random.onUnitSphere);
+        trans.rotation = Random.rotation;
     }
 }
 #endregion

@@ -19,6 +19,13 @@ public class DebouncedButton : Button
         StartCoroutine(BusyCoroutine());
     }
 
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        // Disabling stops the coroutine that would end the debounce.
+        busy = false;
+    }
+
     IEnumerator BusyCoroutine()
     {
         yield return new WaitForSeconds(debounce);

@@ -10,7 +10,8 @@ public class DisableParticleOnStay : MonoBehaviour
 
     private void Awake()
     {
-        _lastPosition = target.position;
+        if (target != null)
+            _lastPosition = target.position;
         _particles = GetComponentsInChildren<ParticleSystem>();
     }
 

@@ -74,6 +74,7 @@ public class FadingParticles : DelayedRemove
         }
         _isFading = true;
         seconds = secondsCounter + fadingTime;
+        fadingDelta = 0;
         foreach (var pSystem in particleSystems)
         {
             var particles = new ParticleSystem.Particle[pSystem.main.maxParticles];
@@ -90,7 +91,7 @@ public class FadingParticles : DelayedRemove
                 oldColors[i] = particles[i].GetCurrentColor(pSystem);
                 max = Mathf.Max(max, oldColors[i].a);
             }
-            fadingDelta = max;
+            fadingDelta = Mathf.Max(fadingDelta, max);
             var colorModule = pSystem.colorOverLifetime;
             // Colour over lifetime is turned off so that the frozen start colours alone control
             // how the particles look during the fade.
@@ -119,8 +120,9 @@ public class FadingParticles : DelayedRemove
                     // in about fadingTime seconds: an alpha of 200 with a fadingTime of 2 drops by
                     // 100 per second.
                     float computedAlpha = Mathf.Max(0, oldColor.a - fadingDelta * Time.deltaTime / fadingTime);
-                    // The new alpha is rounded to a whole byte each frame.
-                    particles[i].startColor = new Color32(oldColor.r, oldColor.g, oldColor.b, (byte)Mathf.RoundToInt(computedAlpha));
+                    // The new alpha is rounded down to a whole byte each frame: a step below one still
+                    // lowers it by one, so the particles are clear by the end of fadingTime.
+                    particles[i].startColor = new Color32(oldColor.r, oldColor.g, oldColor.b, (byte)Mathf.FloorToInt(computedAlpha));
                 }
                 pSystem.SetParticles(particles, n);
             }

@@ -28,7 +28,7 @@ public class HeightMapGenerator : ScriptableObject, ISerializationCallbackReceiv
         {
             int thisNumber, otherNumber = 0;
             bool yes = int.TryParse(Regex.Match(level, @"\d+").Value, out thisNumber) && int.TryParse(Regex.Match(other.level, @"\d+").Value, out otherNumber);
-            return yes ? thisNumber.CompareTo(otherNumber) : level.CompareTo(other.level);
+            return yes && thisNumber != otherNumber ? thisNumber.CompareTo(otherNumber) : level.CompareTo(other.level);
         }
     }
 

@@ -41,6 +41,8 @@ public class SceneLoader : Singleton<SceneLoader>
         
         if (ao == null)
         {
+            IsLoading = false;
+            CurrentScene = PreviousScene;
             OnSceneLoadError.Invoke(sceneName);
             Debug.Log("WARNING! No scene " + sceneName + " in build.");
             yield break;

@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class TowerView : MonoBehaviour
 {
     [SerializeField] private Transform _pivot;
-    public Transform Pivot { get { return _pivot ?? transform; } }
+    public Transform Pivot { get { return _pivot ? _pivot : transform; } }
 
     private void Start()
     {

@@ -38,6 +38,8 @@ public class UICooldownButton : MonoBehaviour
                     cooldownProgress.fillAmount = 1;
             }
                 
+            // Without a cooldown there is nothing to wait for (the routine would end before it is kept).
+            value = value && cooldown > 0;
             cooldownRoutine = value ? StartCoroutine(CooldownRoutine()) : null;
 
             if (button)

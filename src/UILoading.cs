@@ -13,7 +13,7 @@ public partial class UILoading : Singleton<UILoading> {
         {
             sceneLoader.OnSceneLoadStart.AddListener(OnSceneLoadStart);
             sceneLoader.OnSceneLoadEnd.AddListener(OnSceneLoadEnd);
-            sceneLoader.OnSceneLoadError.AddListener(OnSceneLoadEnd);
+            sceneLoader.OnSceneLoadError.AddListener(OnSceneLoadError);
             sceneLoader.OnSceneLoadProgress.AddListener(OnSceneLoadProgress);
         }
     }
@@ -25,7 +25,7 @@ public partial class UILoading : Singleton<UILoading> {
         {
             sceneLoader.OnSceneLoadStart.RemoveListener(OnSceneLoadStart);
             sceneLoader.OnSceneLoadEnd.RemoveListener(OnSceneLoadEnd);
-            sceneLoader.OnSceneLoadError.RemoveListener(OnSceneLoadEnd);
+            sceneLoader.OnSceneLoadError.RemoveListener(OnSceneLoadError);
             sceneLoader.OnSceneLoadProgress.RemoveListener(OnSceneLoadProgress);
         }
     }
@@ -75,6 +75,11 @@ public partial class UILoading : Singleton<UILoading> {
         {
             loadingUI.SetActive(false);
         }
+    }
+
+    void OnSceneLoadError(string sceneName)
+    {
+        loadingUI.SetActive(false);
     }
 
     private enum Mode

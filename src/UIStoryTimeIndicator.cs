@@ -65,6 +65,9 @@ public class UIStoryTimeIndicator : MonoBehaviour
 			}
 		}
 
-		TimeLeft = Mathf.MoveTowards(TimeLeft, minTimeLeft, Time.deltaTime * 1.618034f);
+		if(StoryController.Instances.Count > 0)
+		{
+			TimeLeft = Mathf.MoveTowards(TimeLeft, minTimeLeft, Time.deltaTime * 1.618034f);
+		}
 	}
 }

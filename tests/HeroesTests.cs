@@ -154,6 +154,29 @@ namespace Tests
             Assert.True((centre - heroAt).magnitude < 1, "the view's centre " + centre + " is at the hero");
         }
 
+        /// <summary>An active ability without a cooldown (its default) is ready again at once after its use.</summary>
+        [Fact]
+        public void AnAbilityWithoutACooldownStaysReady()
+        {
+            var shield = (TDCore.AbilityActive)Host.Data.Abilities["AbilityShield"].prefab;
+            shield.cooldown = 0;
+            try
+            {
+                foreach (var f in Directory.GetFiles(Application.persistentDataPath)) File.Delete(f);
+                Host.Scenes.Register();
+                SceneManager.LoadScene("Map");
+                Host.Program.Run(0.2f);
+                Click("Level1");
+                Click("ButtonStart");
+                Host.Program.Run(1.5f);
+                var button = Object.FindObjectsOfType<UIActiveAbilityButton>().First(b => b.icon.sprite.name == "AbilityShield");
+                Host.Pointer.PressUI(button.button);
+                Host.Program.Run(0.1f);
+                Assert.True(button.button.interactable);
+            }
+            finally { shield.cooldown = 8; }
+        }
+
         [Fact]
         public void ThePinchCommandZoomsInAndOutNoFurtherThanTheBounds()
         {

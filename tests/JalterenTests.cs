@@ -54,6 +54,11 @@ namespace Tests
             Assert.NotEqual(height.y, buoy.position.y);                          // floating on its sine between 0 and 1 (at the time
             Assert.Equal(0.5f + 0.5f * Mathf.Sin(Time.time), buoy.position.y, 3);  // other in-process tests may have run on)
             Assert.Equal(0f, buoy.position.x);
+            var move = buoy.GetComponent<jalteren.WaterShaderPack.MoveBetween>();
+            (move.Start, move.End) = (new Vector3(2, 1, 0), new Vector3(2, 2, 0));
+            Host.Program.Run(0.1f);
+            Assert.Equal(2f, buoy.position.x);                                   // between Start and End
+            Assert.Equal(1.5f + 0.5f * Mathf.Sin(Time.time), buoy.position.y, 3);
         }
     }
 }

@@ -56,6 +56,23 @@ namespace Tests
             Assert.True(burst == null);
         }
 
+        /// <summary>A slow fade, under half an alpha step a frame, still fades the particles.</summary>
+        [Fact]
+        public void ASlowFadeLowersTheAlphaToo()
+        {
+            StartDebugSceneHere();
+            var fade = new GameObject("Glow").AddComponent<FadingParticles>();
+            fade.gameObject.AddComponent<ParticleSystem>();
+            (fade.seconds, fade.fadingTime, fade.linkedGameObject) = (20, 12, new GameObject("Creep"));   // 255 over 12 s: 0.425 a frame
+            Host.Program.Run(0.5f);
+            UnityEngine.Object.Destroy(fade.linkedGameObject);
+            Host.Program.Run(1);
+            var particles = new ParticleSystem.Particle[100];
+            int n = fade.GetComponent<ParticleSystem>().GetParticles(particles);
+            Assert.InRange(n, 1, 100);
+            Assert.All(particles.Take(n), p => Assert.InRange(p.startColor.a, 1, 250));
+        }
+
         /// <summary>DebugAllTowers finds the towers when its panel first opens: the toggle switches their fire animation, not a later tower's.</summary>
         [Fact]
         public void TheFireToggleSwitchesTheTowersStandingWhenTheDebugPanelOpened()

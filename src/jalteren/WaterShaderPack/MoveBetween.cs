@@ -26,9 +26,8 @@ namespace jalteren.WaterShaderPack
             // of 0.1; TimeOffset shifts the phase.
             var interpolation = UnityEngine.Mathf.Sin((UnityEngine.Time.time + this.TimeOffset) * this.Speed) * 0.5f + 0.5f;
 
-            // With the default Start of zero, the result is simply the point between Start and
-            // End.
-            var position = this.Start + UnityEngine.Vector3.Lerp(this.Start, this.End, interpolation);
+            // The point between Start and End.
+            var position = UnityEngine.Vector3.Lerp(this.Start, this.End, interpolation);
 
             if (this.local)
                 this.transform.localPosition = position;
