@@ -36,6 +36,21 @@ namespace Tests
         }
 
         [Fact]
+        public void Job1_ATruncatedOrNullSaveStartsAsANewSave()
+        {
+            using (var game = new Game())
+            {
+                foreach (var save in new[] { "{\"Resources\":\"{\\\"Soft\\\":", "null", "{\"Resources\":\"null\"}" })
+                {
+                    game.Write("slot.save", save);
+                    var screen = Game.After(game.Run("Map", "screen"), "screen");
+                    Assert.Contains("Soft: 0", screen);
+                    Assert.Contains("Energy: 100", screen);
+                }
+            }
+        }
+
+        [Fact]
         public void Job2_IndicatorsShowTheSavedAmountsAndFollowAChange()
         {
             using (var game = new Game())

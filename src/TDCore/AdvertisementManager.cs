@@ -25,7 +25,7 @@ namespace TDCore {
             
 #if UNITY_ADS
             Debug.Log("Ads on device");
-            if (isRewarded && Advertisement.IsReady(placement) ||
+            if (isRewarded ? Advertisement.IsReady(placement) :
                 Advertisement.IsReady()
             ) {
                 if (isRewarded && rewardCallback != null) {

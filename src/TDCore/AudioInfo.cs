@@ -14,7 +14,8 @@ namespace TDCore
         {
             foreach (var item in infos)
             {
-                infosDict[item.clip] = item;
+                if (item.clip != null)
+                    infosDict[item.clip] = item;
             }
         }
 

@@ -53,6 +53,7 @@ namespace TDCore
 				}
 				else
 				{
+					currentTimer.onChanged.RemoveListener(OnFuelTimerChanged);
 					currentTimer.onChanged.AddListener(OnFuelTimerChanged);
 					currentTimer.onExpired.RemoveListener(OnFuelTimerExpired); // Initialize runs again for the same timer (load, Start, back on Map)
 					currentTimer.onExpired.AddListener(OnFuelTimerExpired);

@@ -172,7 +172,7 @@ namespace TDCore
 
             if(newLevel > curLevel)
             {
-                progress.badges++;
+                progress.badges += newLevel - curLevel;
             }
 
             OnHeroProgressChanged.Invoke(index, progress);

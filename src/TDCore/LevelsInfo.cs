@@ -158,7 +158,7 @@ namespace TDCore
 				level.Difficulty = 0;
 
 			var diff = difficulties[level.Difficulty];
-			if (diff == null || diff.initialResources == null || diff.initialResources.Length < 1)
+			if (diff == null)
 				return null;
 			
 			return diff;

@@ -149,7 +149,9 @@ namespace TDCore
         [ContextMenu("clear last level")]
         void DebugClearLastLevel()
         {
-            SetStars(new LevelDescriptor(LastPassedLevel, "Level", 0, 1), 0);
+            var level = new LevelDescriptor(LastPassedLevel, "Level", 0, 1);
+            GetLevel(level).stars = 0;
+            OnChange.Invoke(level.Number);
         }
         #endregion
     }

@@ -228,12 +228,16 @@ namespace TDCore {
         protected virtual void OnEnable() => Dynamic = Dynamic;
 
         protected virtual void Start() {
-            Localization.OnLanguageChange.AddListener(_ => Translate());
+            Localization.OnLanguageChange.AddListener(OnLanguageChanged);
 
             CacheOriginal();
 
             Translate();
         }
+
+        protected virtual void OnDestroy() => Localization.OnLanguageChange.RemoveListener(OnLanguageChanged);
+
+        void OnLanguageChanged(SystemLanguage language) => Translate();
 
         IEnumerator<YieldInstruction> CheckChange() {
             while (true) {

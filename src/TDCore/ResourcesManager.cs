@@ -134,8 +134,8 @@ namespace TDCore
 		{
 			try
 			{
-                _resources = JsonConvert.DeserializeObject<Dictionary<string, GameResource>>(serialized);
-                if (_resources == null || _resources.Count == 0)
+                _resources = JsonConvert.DeserializeObject<Dictionary<string, GameResource>>(serialized) ?? new Dictionary<string, GameResource>();
+                if (_resources.Count == 0)
                     return false;
 
                 foreach (var resource in _resources.Values)

@@ -81,9 +81,9 @@ namespace TDCore
             {
                 try
                 {
-                    rawDict = JsonConvert.DeserializeObject<Dictionary<string, string>>(rawData);
+                    rawDict = JsonConvert.DeserializeObject<Dictionary<string, string>>(rawData) ?? rawDict;
                 }
-                catch (JsonSerializationException e)
+                catch (JsonException e)
                 {
                     Debug.LogError("Can't parse saved data: " + e);
                 }

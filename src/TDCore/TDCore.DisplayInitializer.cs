@@ -32,6 +32,8 @@ namespace TDCore{
 					Screen.sleepTimeout = SleepTimeout.NeverSleep;
 					break;
 				case SleepMode.Custom:
+					Screen.sleepTimeout = sleepTimeout;
+					break;
 				default: 
 					Screen.sleepTimeout = SleepTimeout.NeverSleep;
 					break;
