@@ -43,6 +43,15 @@ public class DisconnectMessager : MonoBehaviour
         OnInternetConnectionChanged(Application.internetReachability);
     }
 
+    void OnDestroy()
+    {
+        if (Singleton<SceneLoader>.Instance)
+            Singleton<SceneLoader>.Instance.OnSceneLoadEnd.RemoveListener(OnSceneLoaded);
+
+        if (Singleton<InternetReachabilityChecker>.Instance)
+            Singleton<InternetReachabilityChecker>.Instance.OnStateChaned.RemoveListener(OnInternetConnectionChanged);
+    }
+
     void OnDisconnect(bool self)
     {
         disconected = self;

@@ -104,7 +104,7 @@ public class FirebaseUsersManager : Singleton<FirebaseUsersManager>
 
         public int CompareTo(LeaderboardItem other)
         {
-            return other.rating > rating ? 1 : -1;
+            return other.rating.CompareTo(rating);
         }
     }
 
@@ -186,6 +186,14 @@ public class FirebaseUsersManager : Singleton<FirebaseUsersManager>
         {
             currentLeaderboardItemRef.ValueChanged -= OnCurrentLeaderboardItemRefChanged;
         }
+        if (topUsersRef != null)
+        {
+            topUsersRef.ValueChanged -= HandleLeaderboardTopUsersChanged;
+        }
+        if (nearUsersReference != null)
+        {
+            nearUsersReference.ValueChanged -= HandleLeaderboardNearUsersChanged;
+        }
     }
 
     private void OnFirebaseAuthStateChanged(AuthState state)
@@ -218,6 +226,8 @@ public class FirebaseUsersManager : Singleton<FirebaseUsersManager>
                     return;
                 DataSnapshot snapshot = task.Result as DataSnapshot;
                 CurrentLeaderboardItem = new LeaderboardItem(FirebaseAuthManager.Instance.user.UserId, FirebaseAuthManager.Instance.user.DisplayName, int.Parse(snapshot.Value.ToString()) + 1, true);
+                if (nearUsersReference != null)
+                    nearUsersReference.ValueChanged -= HandleLeaderboardNearUsersChanged;
                 nearUsersReference = GetLeaderboardRef().OrderByChild("rank").EndAt(CurrentLeaderboardItem.rank).LimitToLast(leaderBoardPageSize / 2);
                 nearUsersReference.ValueChanged += HandleLeaderboardNearUsersChanged;
             });
@@ -226,6 +236,8 @@ public class FirebaseUsersManager : Singleton<FirebaseUsersManager>
 
         CurrentLeaderboardItem = new LeaderboardItem(e.Snapshot.Key, e.Snapshot.Value as Dictionary<string, object>);
 
+        if (nearUsersReference != null)
+            nearUsersReference.ValueChanged -= HandleLeaderboardNearUsersChanged;
         nearUsersReference = GetLeaderboardRef().OrderByChild("rank").EndAt(CurrentLeaderboardItem.rank).LimitToLast(leaderBoardPageSize / 2);
         nearUsersReference.ValueChanged += HandleLeaderboardNearUsersChanged;
     }
@@ -285,12 +297,15 @@ public class FirebaseUsersManager : Singleton<FirebaseUsersManager>
     {
         if (current == null || currentUserRef == null)
             return;
-        currentLeaderboardItem.rating = Formulas.UserRating(meta.wins, meta.defeats, meta.draws);
-        OnCurrentLeaderboardItemChanged.Invoke();
-        UpdateLocalLeaderboardItems(topUsers, Current.uid, currentLeaderboardItem.rating);
-        OnLeaderboardTopUsersChanged.Invoke();
-        UpdateLocalLeaderboardItems(nearUsers, Current.uid, currentLeaderboardItem.rating);
-        OnLeaderboardNearUsersChanged.Invoke();
+        if (currentLeaderboardItem != null)
+        {
+            currentLeaderboardItem.rating = Formulas.UserRating(meta.wins, meta.defeats, meta.draws);
+            OnCurrentLeaderboardItemChanged.Invoke();
+            UpdateLocalLeaderboardItems(topUsers, Current.uid, currentLeaderboardItem.rating);
+            OnLeaderboardTopUsersChanged.Invoke();
+            UpdateLocalLeaderboardItems(nearUsers, Current.uid, currentLeaderboardItem.rating);
+            OnLeaderboardNearUsersChanged.Invoke();
+        }
 
         currentUserRef.Child("metadata").SetRawJsonValueAsync(JsonUtility.ToJson(meta)).ContinueWith(task =>
         {

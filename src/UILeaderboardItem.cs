@@ -45,7 +45,9 @@ public partial class UILeaderboardItem : MonoBehaviour {
 
 			if (item.uid == Singleton<FirebaseUsersManager>.Instance.Current.uid && currentUserFont != null) {
 				username.font = currentUserFont;
-				background.color = currentUserColor;
+				if (background) {
+					background.color = currentUserColor;
+				}
 				if (border) {
 					border.SetActive(true);
 				}

@@ -42,6 +42,9 @@ public partial class UIMultiplayerRoom : MonoBehaviour {
 	}
 
 	void OnDestroy() {
+		if (Singleton<GUIEvents>.Instance != null) {
+			Singleton<GUIEvents>.Instance.OnToggleMultiplayerRoom.RemoveListener(OnToggle);
+		}
 		if (Singleton<FirebaseAuthManager>.Instance != null) {
 			Singleton<FirebaseAuthManager>.Instance.OnStateChanged.RemoveListener(OnFirebaseAuthStateChanged);
 		}

@@ -20,6 +20,11 @@ public class UIMultiplayerUsername : MonoBehaviour {
         }
     }
 
+    void OnDestroy()
+    {
+        PlayerController.OnNewInstance.RemoveListener(OnNewPlayerController);
+    }
+
     void OnNewPlayerController(PlayerController instance)
     {
         if (instance && (BattleManager.TeamId)this.tag == instance.Team)
@@ -27,7 +32,7 @@ public class UIMultiplayerUsername : MonoBehaviour {
             instance.OnUserNameChanged.AddListener(OnUserNameChanged);
         }
 
-        if ((instance = PlayerController.LocalInstance))
+        if (instance == PlayerController.LocalInstance && (BattleManager.TeamId)this.tag == instance.Team)
         {
             OnUserNameChanged(PlayerController.LocalInstance.UserName);
         }

@@ -22,6 +22,11 @@ public class UIMultiplayerVersus : MonoBehaviour
         PlayerController.OnNewInstance.AddListener(OnNewPlayerController);
     }
 
+    void OnDestroy()
+    {
+        PlayerController.OnNewInstance.RemoveListener(OnNewPlayerController);
+    }
+
     void OnNewPlayerController(PlayerController player)
     {
         if (player == null)

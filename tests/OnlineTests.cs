@@ -3,7 +3,9 @@
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Firebase.Database;
 using Newtonsoft.Json.Linq;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -80,6 +82,27 @@ namespace Tests
                 Assert.Equal(new[] { "8", "9", "10", "11", "12" }, Texts(near, "Number"));
                 Assert.Contains("TopUsersButton [button]", near);
             }
+        }
+
+        /// <summary>Runs in the test's own process to change other users on the server: the near list follows the user's
+        /// current rank only, not a rank the user had before.</summary>
+        [Fact]
+        public void Job22_TheNearListFollowsOnlyTheCurrentRank()
+        {
+            Host.Scenes.Register();
+            SceneManager.LoadScene("Map");
+            Host.Program.Run(1);
+            var users = FirebaseDatabase.DefaultInstance.GetReferenceFromUrl(FirebaseConstants.GetUsersReferenceURL());
+            void Wins(string uid, int wins) => users.Child(uid + "/metadata").SetRawJsonValueAsync(new JObject { ["wins"] = wins, ["defeats"] = 0, ["draws"] = 0, ["username"] = uid }.ToString());
+            var manager = FirebaseUsersManager.Instance;
+            for (int i = 0; i < 11; i++) Wins("user" + i.ToString("00"), 11 - i);
+            Wins(manager.Current.uid, 0);
+            Host.Program.Run(0.2f);             // the user is last (rank 11)
+            Wins(manager.Current.uid, 20);
+            Host.Program.Run(0.2f);             // and now first
+            Wins("user09", 1);                  // a change among the ranks near the old one
+            Host.Program.Run(0.2f);
+            Assert.Equal(new[] { manager.Current.uid, "user00", "user01", "user02", "user03", "user04" }, manager.nearUsers.Select(u => u.uid));
         }
     }
 }

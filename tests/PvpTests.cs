@@ -30,6 +30,7 @@ namespace Tests
                 Assert.Contains("Connected: opponent", output);
                 Assert.Contains("spawned as TeamA", output);
                 Assert.Contains("spawned as TeamB", output);
+                Assert.DoesNotContain("TeamB: OnUserNameChanged: Player", output);   // the opponent's label never shows the local name
                 var versus = Game.After(output, "screen", 2);
                 Assert.Contains("NameA: Player\nNameB: Rival\nRoleA: You\nRoleB: Opponent", versus.Replace("\r", ""));
                 Assert.Contains("Build: 100", versus);     // Level1's data: a level numbered 0 falls back to it

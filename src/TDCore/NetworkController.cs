@@ -225,6 +225,9 @@ namespace TDCore
 
         private IEnumerator JoinMatch()
         {
+            if (matches == null)
+                yield break;
+
             foreach (var match in matches)
             {
                 yield return MatchMaker.JoinMatch(match.networkId, null, string.Empty, string.Empty, 0, 0, OnMatchJoined);
@@ -233,8 +236,9 @@ namespace TDCore
                     break;
 
                 // A join that produced no local player is dropped before the next listing is
-                // tried.
-                LeaveMatch();
+                // tried; a failed join has no match to leave.
+                if (matchInfo != null)
+                    LeaveMatch();
             }
         }
 
