@@ -18,7 +18,7 @@ public partial class AutoMoveTo : MonoBehaviour
     {
         if (curve != null)
         {
-            if (!Mathf.Approximately(_linearProgress, 1f))
+            if (_linearProgress < 1f)
             {
                 _linearProgress += Time.deltaTime / duration;
 

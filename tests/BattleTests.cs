@@ -1,5 +1,7 @@
 // Battle: set-up (job 6), waves (job 7), creeps and lives (job 8), pause and quit (job 12); each started from the Map as a player would.
 using System.Text.RegularExpressions;
+using TDCore;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -71,6 +73,41 @@ namespace Tests
                 Assert.Contains("Level2 [button disabled]", map);
             }
         }
+
+        /// <summary>Turns, points and repeats show nothing the host prints, so this one runs the debug scene's battle in the test's own process.</summary>
+        [Fact]
+        public void UnitsTurnAtTheirAgentsSpeedPathsWithoutPointsGiveTheirDefaultAndRepeatsCountAgainWhenReused()
+        {
+            RestTests.StartDebugSceneHere();
+            foreach (var type in new[] { typeof(Move), typeof(MoveVehicle) })
+            {
+                var move = (Move)new GameObject(type.Name).AddComponent(type);   // its agent turns 120 degrees a second
+                move.MoveTo(new Vector3(5, 0, 0));                               // a quarter turn to its right
+                Host.Program.Step();
+                Assert.InRange(move.transform.eulerAngles.y, 1, 10);
+            }
+
+            var path = new GameObject("Path").AddComponent<TDCore.Path>();   // no points: the segment from (-1, 0, 0) to (1, 0, 0)
+            Assert.Equal(Vector3.right, path.Finish);
+            path.Points.Clear();
+            Assert.Equal(Vector3.left, path[0]);
+            Assert.Equal(-1, path.CreateNearest(new Vector3(0, 0, 3), 1));   // farther than the threshold
+            Assert.Equal(1, path.CreateNearest(new Vector3(0, 0, 0.5f), 1));
+
+            var action = new GameObject("Unit").AddComponent<Counted>();
+            var repeat = action.gameObject.AddComponent<Repeat>();
+            repeat.period = 0.1f;
+            repeat.times = 2;               // twice, 0.1 s apart
+            for (int i = 0; i < 2; i++)     // and again when the unit is reused, as a pooled one is
+            {
+                repeat.enabled = false;
+                repeat.enabled = true;
+                Host.Program.Run(0.5f);
+            }
+            Assert.Equal(4, action.count);
+        }
+
+        class Counted : Executable { public int count; protected override bool Execute(Health unitHealth) { count++; return true; } }
 
         [Fact]
         public void PauseStopsTheBattleAndQuitReturnsToTheMap()

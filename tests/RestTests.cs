@@ -54,6 +54,16 @@ namespace Tests
             Host.Program.Run(0.3f);
             Assert.True(dust == null);
             Assert.True(burst == null);
+
+            // A rise whose last frame goes past its end (0.25 s in 0.02 s frames) ends there, and its mover is removed.
+            var coin = new GameObject("Coin");
+            var rise = coin.AddComponent<AutoMoveTo>();
+            rise.curve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+            rise.duration = 0.25f;
+            rise.targetPoint = new Vector3(0, 2, 0);
+            Host.Program.Run(0.4f);
+            Assert.Equal(new Vector3(0, 2, 0), coin.transform.localPosition);
+            Assert.True(rise == null);
         }
 
         /// <summary>A slow fade, under half an alpha step a frame, still fades the particles.</summary>

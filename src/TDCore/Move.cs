@@ -173,8 +173,7 @@ namespace TDCore
             if (health)
                 health.onHealthChange.AddListener((a, h, c) => enabled = h.IsAlive);
 
-            if (isServer)
-                OnStop.AddListener(() => SetDirtyBit(syncBitPosition | syncBitRotation));
+            OnStop.AddListener(() => { if (isServer) SetDirtyBit(syncBitPosition | syncBitRotation); });
         }
 
         #region Sync
@@ -328,15 +327,15 @@ namespace TDCore
 
             if ((dirty & syncBitMode) != 0)
             {
-                _currentMode = (Mode) reader.ReadByte();
-                if (_currentMode == Mode.MoveByPath)
+                var mode = (Mode) reader.ReadByte();
+                if (mode == Mode.MoveByPath)
                 {
                     var path = reader.ReadString();
                     var index = reader.ReadInt32();
                     pathToFollow = new Path.Id(path, index).GetPath();
                 }
 
-                CurrentMode = CurrentMode;
+                CurrentMode = mode;
             }
 
             if ((dirty & syncBitDestination) != 0)
@@ -403,7 +402,7 @@ namespace TDCore
 
         protected virtual void LookAtTarget(float dt)
         {
-            transform.rotation = Quaternion.Lerp(transform.rotation, TargetRotation, navMeshAgent.angularSpeed*dt);
+            transform.rotation = Quaternion.RotateTowards(transform.rotation, TargetRotation, navMeshAgent.angularSpeed*dt);
         }
 
         protected virtual void MoveToTarget(float dt)

@@ -17,7 +17,8 @@ namespace TDCore
     private void Awake()
     {
       health = GetComponent<Health>();
-      health.onHealthChange.AddListener(OnHealthChanged);
+      if (health)
+        health.onHealthChange.AddListener(OnHealthChanged);
       move = GetComponent<Move>();
     }
 

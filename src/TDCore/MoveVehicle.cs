@@ -15,7 +15,7 @@ namespace TDCore
             var desiredVelocity = navMeshAgent.desiredVelocity;
             if (desiredVelocity.sqrMagnitude > distanceEpsilonSq)
             {
-                transform.localRotation = Quaternion.Lerp(transform.localRotation,
+                transform.localRotation = Quaternion.RotateTowards(transform.localRotation,
                     Quaternion.LookRotation(desiredVelocity),
                     navMeshAgent.angularSpeed*dt);
             }

@@ -102,14 +102,14 @@ namespace TDCore
 
         public Vector3 Finish
         {
-            get { return points[Points.Count - 1]; }
+            get { return Points[Points.Count - 1]; }
         }
 
         public Vector3 this[int i]
         {
             // Out-of-range indices are clamped: -1 gives the start, any too-large index the
             // finish.
-            get { return points[Mathf.Clamp(i, 0, Points.Count - 1)]; }
+            get { return Points[Mathf.Clamp(i, 0, Points.Count - 1)]; }
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace TDCore
 
         public int CreateNearest(Vector3 pos, float threshold = float.MaxValue)
         {
-            var index = GetNearestLineFirstIndex(pos, float.MaxValue);
+            var index = GetNearestLineFirstIndex(pos, threshold);
             if (index < 0)
                 return -1;
 

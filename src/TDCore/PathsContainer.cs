@@ -142,8 +142,10 @@ namespace TDCore
         /// </summary>
         void OnDestroy() {
             // Removal uses the name again, so lookups by that name stop finding this container
-            // once it is destroyed.
-            instances.Remove(name);
+            // once it is destroyed; a newer container registered under the name stays.
+            PathsContainer instance;
+            if (instances.TryGetValue(name, out instance) && instance == this)
+                instances.Remove(name);
         }
 
         /// <summary>

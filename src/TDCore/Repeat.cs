@@ -32,6 +32,7 @@ namespace TDCore
 
       int fixedUpdatesCountPredelay = Mathf.RoundToInt(period * 0.5f / Time.fixedDeltaTime);
       int fixedUpdatesCountPeriod = Mathf.Max(1, Mathf.RoundToInt(period  / Time.fixedDeltaTime));
+      int timesLeft = times;
       WaitForFixedUpdate waitForFixedUpdate = new WaitForFixedUpdate();
 
       for (int i = 0; i < fixedUpdatesCountPredelay; ++i)
@@ -40,7 +41,7 @@ namespace TDCore
       while (true)
       {
         action.Execute();
-        if (times > 0 && --times == 0)
+        if (timesLeft > 0 && --timesLeft == 0)
           break;
 
         for (int i = 0; i < fixedUpdatesCountPeriod; ++i)

@@ -24,7 +24,7 @@ namespace TDCore
             }
 
             _currentAngle = Mathf.LerpAngle(_currentAngle, _nextAngle, Time.deltaTime * AngleChangeSpeed);
-            transform.rotation = Quaternion.Euler(new Vector3(transform.rotation.x, _currentAngle, transform.rotation.z));
+            transform.rotation = Quaternion.Euler(new Vector3(transform.eulerAngles.x, _currentAngle, transform.eulerAngles.z));
         }
     }
 }

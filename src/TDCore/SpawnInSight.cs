@@ -33,7 +33,8 @@ namespace TDCore
 				return false;
 
 			bool ok = base.Execute(unitHealth);
-			spawned[slotIndex] = _lastSpawn;
+			if (ok)
+				spawned[slotIndex] = _lastSpawn;
 
 			return ok;
 		}

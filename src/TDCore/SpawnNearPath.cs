@@ -136,9 +136,9 @@ namespace TDCore
 					}
 
 				if (rayLength < sight.Radius)
-					_spawnCenters.Add(transform.position + direction * rayLength);
+					_spawnCenters.Add(shotPoint.position + direction * rayLength);
 				else if (rayLength < maxRange)
-					_spawnCenters.Add(transform.position + direction * sight.Radius);
+					_spawnCenters.Add(shotPoint.position + direction * sight.Radius);
 			}
 		}
 
