@@ -70,6 +70,7 @@ public partial class UITowerItem : MonoBehaviour
 			_iconBuy.SetActive (level == -1);
 		}
 
+		_button.onClick.RemoveAllListeners ();
 		_button.onClick.AddListener (delegate 
 		{
 			GUIEvents.Instance.OnWeaponryData.Invoke (info.Name, level);

@@ -25,6 +25,7 @@ namespace UnityEngine.Events
 
         protected void AddCall(Delegate d) { if (d != null) Calls.Add(d); }
         protected void RemoveCall(Delegate d) { Calls.RemoveAll(c => c.Equals(d)); }
+        public void RemoveAllListeners() => _calls?.Clear();   // the runtime listeners; persistent calls stay, as in Unity
 
         /// <summary>Host hook: wire a call as the inspector would (kept through Instantiate, target remapped by the copier).</summary>
         internal void AddPersistentListener(Object target, string method, string argument = null)
