@@ -100,6 +100,30 @@ namespace Tests
             }
         }
 
+        /// <summary>The repair brigade's attack is off while its hero is dead; nothing printed shows it mend again after, so this runs here.</summary>
+        [Fact]
+        public void TheRepairBrigadeMendsAgainAfterItsHeroCameBack()
+        {
+            foreach (var f in Directory.GetFiles(Application.persistentDataPath)) File.Delete(f);
+            Host.Scenes.Register();
+            SceneManager.LoadScene("Map");
+            Host.Program.Run(0.2f);
+            TDCore.HeroesProgressManager.ChoosenHeroIndex = 1;
+            Click("Level1");
+            Click("ButtonStart");
+            Host.Program.Run(1.5f);
+            TDCore.HeroesProgressManager.ChoosenHeroIndex = 0;   // the process's other tests have the Knight
+            Click("WaveButton(Clone)");                   // the battle runs
+            Click("BoostTurret");
+            Host.Pointer.Tap(new Vector3(3, 0, -6));      // a turret by the hero: its brigade still sees a teammate while the hero is dead
+            var ranger = GameObject.Find("Ranger(TeamA)").GetComponent<TDCore.Health>();
+            ranger.Change(-ranger.Total, TDCore.Health.ChangeCause.Other);
+            Host.Program.Run(3.5f);                       // dead, then back at full health after its 3 s
+            ranger.Change(-5, TDCore.Health.ChangeCause.Other);
+            Host.Program.Run(2);
+            Assert.True(ranger.Current > ranger.Total - 5, "repaired: " + ranger.Current);
+        }
+
         static int Heart(string screen) { return int.Parse(Regex.Match(screen, @"^Heart: (\d+)", RegexOptions.Multiline).Groups[1].Value); }
 
         /// <summary>Nothing prints the camera's place, so this one runs the battle in the test's own process and reads the objects.</summary>

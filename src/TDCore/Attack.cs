@@ -102,6 +102,14 @@ namespace TDCore
         OnSee(true);
     }
 
+    private void OnDisable()
+    {
+      if (attackRoutine != null)
+        StopCoroutine(attackRoutine);
+      attackRoutine = null;
+      stopAttackCoroutineAfterFinish = false;
+    }
+
     private void OnSee(bool see)
     {
       if (see)
