@@ -98,6 +98,18 @@ namespace Tests
             Assert.Contains(creep, BattleManager.Instance.GetTeam("Enemy"));
         }
 
+        /// <summary>An empty slot in the manager's prefab list, and a cancel naming another boost: the armed one still fires.</summary>
+        [Fact]
+        public void AnEmptyPrefabSlotIsSkippedAndCancellingAnotherBoostKeepsTheArmedOne()
+        {
+            Host.Data.Boosts.Insert(0, null);
+            try { RestTests.StartDebugSceneHere(); } finally { Host.Data.Boosts.RemoveAt(0); }
+            Host.Pointer.PressUI(GameObject.Find("BoostAirStrike").GetComponent<Button>());
+            BoostsManager.Instance.Terminate("Mine");
+            Host.Pointer.Tap(new Vector3(-2, 0, 6));
+            Assert.Equal(0, Singleton<ResourcesManager>.Instance.GetAmount("AirStrike"));
+        }
+
         [Fact]
         public void WithNoStockNothingIsArmedAndArmingAnotherCancelsTheArmedOne()
         {

@@ -97,6 +97,8 @@ namespace TDCore
             Create(buffID);
             if (_currentActive != null && !_currentActive.BoostInit())
             {
+                _currentActive.BoostTerminate();
+                _currentActive = null;
                 return null;
             }
 
@@ -131,15 +133,19 @@ namespace TDCore
                 if (string.IsNullOrEmpty(buffID) || string.Equals(buffID, _currentActive.BoostID))
                 {
                     _currentActive.BoostTerminate();
+                    OnBoostTerminate.Invoke(_currentActive);
+                    _currentActive = null;
                 }
             }
-
-            OnBoostTerminate.Invoke(_currentActive);
-            _currentActive = null;
         }
 
         private static bool RemoveIfNotIBoost(GameObject go)
         {
+            if (go == null)
+            {
+                return true;
+            }
+
             var index = go.GetComponent<IBoost>();
             if (index != null)
             {
