@@ -224,7 +224,7 @@ namespace TDCore {
                 foreach (var story in StoryController.Instances.Values) {
                     story.OnWaveStart.AddListener(OnFirstWave);
                 }
-                StoryController.OnNewInstance.AddListener(story => story.OnWaveStart.AddListener(OnFirstWave));
+                StoryController.OnNewInstance.AddListener(OnNewStory);
             } else {
                 if (Initialized) Running = true;
                 else OnInitialized.AddListener(() => Running = true);
@@ -233,12 +233,16 @@ namespace TDCore {
             if (NetworkController.Instance)
                 NetworkController.Instance.OnDisconnected.AddListener(Quit);
 
-            PlayerController.OnNewInstance.AddListener(_ => TryInitialize());
+            PlayerController.OnNewInstance.AddListener(OnNewPlayer);
             TryInitialize();
             #endregion
         }
 
         private void OnDestroy() {
+            StoryController.OnNewInstance.RemoveListener(OnNewStory);
+            PlayerController.OnNewInstance.RemoveListener(OnNewPlayer);
+            if (NetworkController.Instance)
+                NetworkController.Instance.OnDisconnected.RemoveListener(Quit);
             if (Instance == this) Instance = null;
             Pause = false;
         }
@@ -253,6 +257,10 @@ namespace TDCore {
             playerController.CallRpcAssignTeam(UnusedTeam);
             TryInitialize();
         }
+
+        private void OnNewStory(StoryController story) => story.OnWaveStart.AddListener(OnFirstWave);
+
+        private void OnNewPlayer(PlayerController _) => TryInitialize();
 
         // This can be done better
         private void OnFirstWave(float _) {

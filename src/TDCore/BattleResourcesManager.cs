@@ -160,6 +160,10 @@ namespace TDCore
 
     void OnDestroy()
     {
+      PlayerController.OnNewInstance.RemoveListener(SetInitialResources);
+      if (Singleton<ResourcesManager>.Instance)
+        Singleton<ResourcesManager>.Instance.OnResourceChanged.RemoveListener(GlobalResourceChange);
+
       if (Instance == this)
         Instance = null;
     }

@@ -104,6 +104,7 @@ namespace TDCore {
 		}
 
 		protected virtual void OnDestroy() {
+			PlayerController.OnNewInstance.RemoveListener(SetPlayer);
 			Instances.Remove(controlTeam);
 		}
 
