@@ -142,6 +142,20 @@ namespace Tests
             Assert.Equal(0.25f, slowed.ratio);
         }
 
+        /// <summary>A flame burns by its tower's damage (per attack, over the attack's period): inspired, it burns half as much again.</summary>
+        [Fact]
+        public void AnInspiredFlameTowerBurnsHotter()
+        {
+            RestTests.StartDebugSceneHere();
+            GameObject.Find("TowerPlace1").GetComponent<TowerPlace>().Build(Host.Data.Towers.towers.First(t => t.Name == "Flame"), 0);
+            Host.Program.Run(0.1f);
+            Object.FindObjectOfType<DamageFire>().InspirationFactor = 1.5f;   // as within the Knight's aura
+            Host.Pointer.PressUI(GameObject.Find("WaveButton(Clone)").GetComponent<Button>());
+            DamageFireFlame flame = null;
+            for (int i = 0; i < 200 && flame == null; i++) { Host.Program.Step(); flame = Object.FindObjectOfType<DamageFireFlame>(); }
+            Assert.Equal(15f, flame.damage, 3);
+        }
+
         /// <summary>Level2's second wave is armoured against physical damage: the cannon that stops the first wave lets most of it through.</summary>
         [Fact]
         public void ArmourHalvesTheCannonsDamage()

@@ -13,6 +13,7 @@ namespace TDCore {
 				: flameTransform.GetComponent<DamageFireFlame>();
 
 			flame.duration = Mathf.Max(flame.duration, flameDuration);
+			flame.damage = DamageValue / GetComponentInParent<Attack>().AttackPeriod;
 			return true;
 		}
 	}
