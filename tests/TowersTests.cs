@@ -142,18 +142,26 @@ namespace Tests
             Assert.Equal(0.25f, slowed.ratio);
         }
 
-        /// <summary>A flame burns by its tower's damage (per attack, over the attack's period): inspired, it burns half as much again.</summary>
+        /// <summary>A flame burns by its tower's damage (per attack, over the attack's period) and a lightning strikes by it: inspired, half as much again.</summary>
         [Fact]
-        public void AnInspiredFlameTowerBurnsHotter()
+        public void InspiredFlameAndLightningTowersDealMore()
         {
             RestTests.StartDebugSceneHere();
             GameObject.Find("TowerPlace1").GetComponent<TowerPlace>().Build(Host.Data.Towers.towers.First(t => t.Name == "Flame"), 0);
+            GameObject.Find("TowerPlace2").GetComponent<TowerPlace>().Build(Host.Data.Towers.towers.First(t => t.Name == "Lightning"), 0);
             Host.Program.Run(0.1f);
-            Object.FindObjectOfType<DamageFire>().InspirationFactor = 1.5f;   // as within the Knight's aura
+            foreach (var damage in Object.FindObjectsOfType<Damage>()) damage.InspirationFactor = 1.5f;   // as within the Knight's aura
             Host.Pointer.PressUI(GameObject.Find("WaveButton(Clone)").GetComponent<Button>());
             DamageFireFlame flame = null;
-            for (int i = 0; i < 200 && flame == null; i++) { Host.Program.Step(); flame = Object.FindObjectOfType<DamageFireFlame>(); }
+            DamageElectricLightning lightning = null;
+            for (int i = 0; i < 300 && (flame == null || lightning == null); i++)
+            {
+                Host.Program.Step();
+                flame = flame ?? Object.FindObjectOfType<DamageFireFlame>();
+                lightning = lightning ?? Object.FindObjectOfType<DamageElectricLightning>();
+            }
             Assert.Equal(15f, flame.damage, 3);
+            Assert.Equal(36f, lightning.damage, 3);
         }
 
         /// <summary>Level2's second wave is armoured against physical damage: the cannon that stops the first wave lets most of it through.</summary>

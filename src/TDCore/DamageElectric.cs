@@ -15,9 +15,9 @@ namespace TDCore {
 				? Instantiate(lightningPrefab, unitHealth.transform)
 				: lightningTransform.GetComponent<DamageElectricLightning>();
 			
-			lightning.damage = lightningDamage;
+			lightning.damage = DamageValue;
 			lightning.jumpsLeft = lightningJumpsCount;
-			lightning.lightningFrom = lightningStart ?? transform;
+			lightning.lightningFrom = lightningStart != null ? lightningStart : transform;
 			return true;
 		}
 	}
