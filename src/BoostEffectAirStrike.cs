@@ -54,6 +54,8 @@ public class BoostEffectAirStrike : MonoBehaviour
         foreach (var hitCollider in colliders)
         {
             Transform hitTransform = hitCollider.transform.parent;
+            if (hitTransform == null)
+                continue;
             Health health = hitTransform.GetComponent<Health>();
             
             if(health != null && health.IsAlive && hitTransform.CompareTag(tag) == false)

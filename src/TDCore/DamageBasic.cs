@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace TDCore {
@@ -13,8 +14,7 @@ namespace TDCore {
 		[SerializeField, Tooltip("Damage will be multiplied by curve")]
 		AnimationCurve damageCurve = AnimationCurve.Constant(0, 1, 1);
 
-		Health lastDamaged;
-		float startDamageTime;
+		Dictionary<Health, float> startDamageTimes = new Dictionary<Health, float>();
 
 		public override bool Continuous { get { return continuous; } }
 
@@ -27,9 +27,9 @@ namespace TDCore {
 			if (unitHealth == null || !unitHealth.IsAlive || (unitHealth.IsFull && damage < 0)) {
 				return false;
 			}
-			if (lastDamaged != unitHealth) {
-				lastDamaged = unitHealth;
-				startDamageTime = Time.fixedTime;
+			float startDamageTime;
+			if (!startDamageTimes.TryGetValue(unitHealth, out startDamageTime)) {
+				startDamageTimes[unitHealth] = startDamageTime = Time.fixedTime;
 			}
 			float dmg = (Continuous ? DamageValue * Time.fixedDeltaTime : DamageValue) * damageCurve.Evaluate(Time.fixedTime - startDamageTime);
 			unitHealth.Change(-dmg, type);
