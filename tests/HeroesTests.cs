@@ -104,14 +104,7 @@ namespace Tests
         [Fact]
         public void TheRepairBrigadeMendsAgainAfterItsHeroCameBack()
         {
-            foreach (var f in Directory.GetFiles(Application.persistentDataPath)) File.Delete(f);
-            Host.Scenes.Register();
-            SceneManager.LoadScene("Map");
-            Host.Program.Run(0.2f);
-            TDCore.HeroesProgressManager.ChoosenHeroIndex = 1;
-            Click("Level1");
-            Click("ButtonStart");
-            Host.Program.Run(1.5f);
+            StartLevel1Here(1);
             TDCore.HeroesProgressManager.ChoosenHeroIndex = 0;   // the process's other tests have the Knight
             Click("WaveButton(Clone)");                   // the battle runs
             Click("BoostTurret");
@@ -130,13 +123,7 @@ namespace Tests
         [Fact]
         public void Job16_DragPansTwoFingersZoomTheViewStaysInBoundsAndTheHeroButtonCentresIt()
         {
-            foreach (var f in Directory.GetFiles(Application.persistentDataPath)) File.Delete(f);
-            Host.Scenes.Register();
-            SceneManager.LoadScene("Map");
-            Host.Program.Run(0.2f);
-            Click("Level1");
-            Click("ButtonStart");
-            Host.Program.Run(1.5f);
+            StartLevel1Here();
             var camera = Camera.main.transform;
             var hero = GameObject.Find("Knight(TeamA)").transform;
             Vector3 start = camera.position, heroAt = hero.position;
@@ -186,13 +173,7 @@ namespace Tests
             shield.cooldown = 0;
             try
             {
-                foreach (var f in Directory.GetFiles(Application.persistentDataPath)) File.Delete(f);
-                Host.Scenes.Register();
-                SceneManager.LoadScene("Map");
-                Host.Program.Run(0.2f);
-                Click("Level1");
-                Click("ButtonStart");
-                Host.Program.Run(1.5f);
+                StartLevel1Here();
                 var button = Object.FindObjectsOfType<UIActiveAbilityButton>().First(b => b.icon.sprite.name == "AbilityShield");
                 Host.Pointer.PressUI(button.button);
                 Host.Program.Run(0.1f);
@@ -214,6 +195,19 @@ namespace Tests
                 Assert.InRange(height(together, 1), 5.5f, 19);
                 Assert.Equal(20, height(together, 3));         // no higher than 20
             }
+        }
+
+        /// <summary>A fresh save, then Level1 started from the Map with the hero chosen, in the test's own process.</summary>
+        static void StartLevel1Here(int hero = 0)
+        {
+            foreach (var f in Directory.GetFiles(Application.persistentDataPath)) File.Delete(f);
+            Host.Scenes.Register();
+            SceneManager.LoadScene("Map");
+            Host.Program.Run(0.2f);
+            TDCore.HeroesProgressManager.ChoosenHeroIndex = hero;
+            Click("Level1");
+            Click("ButtonStart");
+            Host.Program.Run(1.5f);
         }
 
         static void Click(string name)
