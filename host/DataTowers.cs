@@ -133,7 +133,7 @@ namespace Host
                 // A strike deals 24 in all (24 a second on each of its 4 creeps for 0.25 s), at every level.
                 go.Add<DamageElectric>(d =>
                 {
-                    d.lightningPrefab = bolt.GetComponent<DamageElectricLightning>(); d.lightningDamage = 24; d.lightningJumpsCount = 3;
+                    d.lightningPrefab = bolt.GetComponent<DamageElectricLightning>(); d.lightningJumpsCount = 3;
                     d.damage = 24; d.upgrades = new[] { 24f, 24f, 24f };
                 });
                 go.Add<TowerAttackView>().Set("_levelPrefabs", Flashes(Effects("LightningGlow", 3)));
