@@ -22,15 +22,15 @@ namespace jalteren.DepthMap
         private void Start()
         {
             DisplayImage.texture = Renderer.HeightTexture;
-            Renderer.NewTextureCreated += GeneratorOnNewTextureCreated;
+            Renderer.NewTextureCreated += RendererOnNewTextureCreated;
         }
 
         private void OnDestroy()
         {
-            Renderer.NewTextureCreated -= GeneratorOnNewTextureCreated;
+            Renderer.NewTextureCreated -= RendererOnNewTextureCreated;
         }
 
-        private void GeneratorOnNewTextureCreated(RenderTexture renderTexture)
+        private void RendererOnNewTextureCreated(RenderTexture renderTexture)
         {
             DisplayImage.texture = renderTexture;
         }

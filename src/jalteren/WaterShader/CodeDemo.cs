@@ -43,7 +43,7 @@ namespace jalteren.WaterShader
         private void Update()
         {
             // Sky reflection is on during the positive half of each sine cycle.
-            this.WaterShaderScript.reflectSky = CodeDemoHelper.HelperTimeSin > 0 ? true : false;
+            this.WaterShaderScript.reflectSky = CodeDemoHelper.HelperTimeSin > 0;
         }
     }
 
@@ -60,11 +60,11 @@ namespace jalteren.WaterShader
         private void Update()
         {
             // As a layer mask, 1 selects only layer 0.
-            int layerIndex1 = 1;
-            int layerIndex2 = UnityEngine.LayerMask.GetMask("ReflectionOnly");
+            int firstLayerMask = 1;
+            int reflectionOnlyMask = UnityEngine.LayerMask.GetMask("ReflectionOnly");
 
             // The test is < 0 here, so a sine of exactly zero picks the ReflectionOnly mask.
-            this.WaterShaderScript.ReflectLayers = (UnityEngine.LayerMask)(CodeDemoHelper.HelperTimeSin < 0 ? layerIndex1 : layerIndex2);
+            this.WaterShaderScript.ReflectLayers = CodeDemoHelper.HelperTimeSin < 0 ? firstLayerMask : reflectionOnlyMask;
         }
     }
 
