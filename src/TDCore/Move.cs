@@ -36,7 +36,7 @@ namespace TDCore
             {
                 if (_currentMode == value) return;
 
-                SetDirtyBit(1);
+                SetDirtyBit(syncBitMode);
                 switch (_currentMode = value)
                 {
                     case Mode.Stop:
@@ -72,7 +72,7 @@ namespace TDCore
             private set
             {
                 if (navMeshAgent.isOnNavMesh && navMeshAgent.SetDestination(value))
-                    SetDirtyBit(2);
+                    SetDirtyBit(syncBitDestination);
             }
         }
 
@@ -156,7 +156,7 @@ namespace TDCore
                 return;
             }
 
-            SetDirtyBit(1);
+            SetDirtyBit(syncBitMode);
             _currentMode = Mode.MoveByPath;
             pathToFollow = path;
             PathToFollowIndex = continueFromNearest
@@ -330,9 +330,9 @@ namespace TDCore
                 var mode = (Mode) reader.ReadByte();
                 if (mode == Mode.MoveByPath)
                 {
-                    var path = reader.ReadString();
+                    var containerName = reader.ReadString();
                     var index = reader.ReadInt32();
-                    pathToFollow = new Path.Id(path, index).GetPath();
+                    pathToFollow = new Path.Id(containerName, index).GetPath();
                 }
 
                 CurrentMode = mode;
