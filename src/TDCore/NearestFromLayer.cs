@@ -33,20 +33,20 @@ namespace TDCore
             Collider[] _overlaps = Physics.OverlapSphere(transform.position, Radius, Layer);
             if (_overlaps.Length > 0)
             {
-                Transform _new = _overlaps[0].transform;
+                Transform nearest = _overlaps[0].transform;
 
                 if (_overlaps.Length > 1)
                 {
                     foreach (var item in _overlaps)
                     {
                         if (Vector3.Distance(item.transform.position, transform.position) < 
-                            Vector3.Distance(_new.position, transform.position))
+                            Vector3.Distance(nearest.position, transform.position))
                         {
-                            _new = item.transform;
+                            nearest = item.transform;
                         }
                     }
                 }
-                Nearest = _new;
+                Nearest = nearest;
             } else
             {
                 Nearest = null;

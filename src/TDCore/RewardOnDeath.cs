@@ -34,9 +34,9 @@ namespace TDCore {
         void Reward() {
             // With no manager instance, the reward is skipped.
             if (BattleResourcesManager.Instance) {
-                var dye = (BattleManager.TeamId) tag; 
-                dye.Next(); // Credit reward for killing the enemy , not yourself.
-                BattleResourcesManager.Instance.Reward(reward, dye);
+                var killerTeam = (BattleManager.TeamId) tag; 
+                killerTeam.Next(); // Credit reward for killing the enemy , not yourself.
+                BattleResourcesManager.Instance.Reward(reward, killerTeam);
             }
         }
     }

@@ -32,7 +32,7 @@ namespace TDCore
         public bool syncComplete;
         public float maxLifetime = 86400;
 
-        private Damage attack;
+        private Damage damage;
         private Death death;
         private NavMeshAgent agent;
         private float lifetime;
@@ -43,7 +43,7 @@ namespace TDCore
 
         protected virtual void Awake()
         {
-            attack = GetComponent<Damage>();
+            damage = GetComponent<Damage>();
             death = GetComponent<Death>();
             agent = GetComponent<NavMeshAgent>();
         }
@@ -83,15 +83,15 @@ namespace TDCore
                 targetPosition = target.position;
             }
 
-            var vector = targetPosition - transform.position;
+            var toTarget = targetPosition - transform.position;
 
             if (mode == Mode.Free)
             {
                 if (fixY)
-                    vector.y = 0;
+                    toTarget.y = 0;
                 velocity = Vector3.RotateTowards(
                     velocity,
-                    vector.normalized*speed,
+                    toTarget.normalized*speed,
                     Mathf.PI*Time.deltaTime/aimingDuration,
                     speed
                 );
@@ -111,7 +111,7 @@ namespace TDCore
                 }
             }
 
-            if (vector.magnitude < attack.GetSight().Radius*(1f - 0.618034f))
+            if (toTarget.magnitude < damage.GetSight().Radius*(1f - 0.618034f))
                 OnReachTarget();
         }
 
@@ -141,7 +141,7 @@ namespace TDCore
                     {
                         death.deathPrefab = missEffectPrefab;
                     }
-                    attack.Execute();
+                    damage.Execute();
                     break;
             }
         }

@@ -17,13 +17,13 @@ namespace TDCore
 
         private void SetRocketTarget(NetworkInstanceId id)
         {
-            GameObject go = ClientScene.FindLocalObject(id);
+            GameObject targetObject = ClientScene.FindLocalObject(id);
             if (rocketFly)
             {
-                if (go)
+                if (targetObject)
                 {
-                    var target = go.GetComponentInChildren<Collider>();
-                    rocketFly.target = target ? target.transform : go.transform;
+                    var targetCollider = targetObject.GetComponentInChildren<Collider>();
+                    rocketFly.target = targetCollider ? targetCollider.transform : targetObject.transform;
                 }
                 rocketFly.syncComplete = true;
             }
