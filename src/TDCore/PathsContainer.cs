@@ -113,7 +113,7 @@ namespace TDCore
             get {
                 // The index counts children in hierarchy order, the same order the enumerator
                 // uses.
-                return ((Transform)transform.GetChild(index)).GetComponent<Path>();
+                return transform.GetChild(index).GetComponent<Path>();
             }
         }
 
