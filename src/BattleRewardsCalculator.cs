@@ -65,21 +65,21 @@ public class BattleRewardsCalculator : MonoBehaviour
             var heartResource = battleResourcesManager.GetResource(GameResource.Id.Heart.ToString(), player.Team);
             var heartAmount = heartResource != null ? heartResource.Amount : 0;
 
-            var levels = LevelsInfo.GetLevel(BattleManager.currentLevel.Number);
-            if (levels == null)
+            var levelInfo = LevelsInfo.GetLevel(BattleManager.currentLevel.Number);
+            if (levelInfo == null)
             {
                 return;
             }
 
-            result = heartAmount >= levels.heartsFor3Stars
+            result = heartAmount >= levelInfo.heartsFor3Stars
                 ? 3
-                : heartAmount >= levels.heartsFor2Stars
+                : heartAmount >= levelInfo.heartsFor2Stars
                     ? 2
                     : 1;
 
             Debug.LogFormat("Easy {0} complete with {1} stars (Hearts={2} / Hearts***={3} Hearts**={4})",
                 BattleManager.currentLevel, result,
-                heartAmount, levels.heartsFor3Stars, levels.heartsFor2Stars);
+                heartAmount, levelInfo.heartsFor3Stars, levelInfo.heartsFor2Stars);
         }
 
         //  APPLY RESULT

@@ -84,24 +84,24 @@ public partial class CameraPan : MonoBehaviour
             Vector3 startAverage = Vector3.zero;
             Vector3 currentAverage = Vector3.zero;
 
-            var planeDistances = new List<KeyValuePair<Vector3, Vector3>>(touchEvents.Count);
+            var pointPairs = new List<KeyValuePair<Vector3, Vector3>>(touchEvents.Count);
             foreach (var e in touchEvents)
             {
                 var startPoint = e.Value.startHitGround.transform ? e.Value.startHitGround.point : Geometry.IntersectRayWithPlane(camera.ScreenPointToRay(e.Value.startTouch.position), Vector3.zero, Vector3.up);
                 startAverage += startPoint;
                 var currentPoint = e.Value.hitGround.transform ? e.Value.hitGround.point : Geometry.IntersectRayWithPlane(camera.ScreenPointToRay(e.Value.touch.position), Vector3.zero, Vector3.up);
                 currentAverage += currentPoint;
-                planeDistances.Add(new KeyValuePair<Vector3, Vector3>(startPoint, currentPoint));
+                pointPairs.Add(new KeyValuePair<Vector3, Vector3>(startPoint, currentPoint));
             }
             startAverage /= touchEvents.Count;
             currentAverage /= touchEvents.Count;
 
             float startDistance = 0;
             float currentDistance = 0;
-            foreach (var dd in planeDistances)
+            foreach (var pair in pointPairs)
             {
-                startDistance += Vector3.Distance(startAverage, dd.Key);
-                currentDistance += Vector3.Distance(currentAverage, dd.Value);
+                startDistance += Vector3.Distance(startAverage, pair.Key);
+                currentDistance += Vector3.Distance(currentAverage, pair.Value);
             }
 
             Vector3 delta = startAverage - currentAverage + transform.forward * (currentDistance - startDistance);

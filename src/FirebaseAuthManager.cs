@@ -65,9 +65,9 @@ public class FirebaseAuthManager : AuthManagerBase<FirebaseAuthManager>
         }
         State = AuthState.Connecting;
 
-        var c = SocialAuthManager.Instance.GetCredential();
-        var fc = EmailAuthProvider.GetCredential(c.email, c.password);
-        FirebaseAuth.DefaultInstance.CreateUserWithEmailAndPasswordAsync(c.email, c.password).ContinueWith(task =>
+        var socialCredential = SocialAuthManager.Instance.GetCredential();
+        var emailCredential = EmailAuthProvider.GetCredential(socialCredential.email, socialCredential.password);
+        FirebaseAuth.DefaultInstance.CreateUserWithEmailAndPasswordAsync(socialCredential.email, socialCredential.password).ContinueWith(task =>
         {
             if (task.IsCanceled)
             {
@@ -80,7 +80,7 @@ public class FirebaseAuthManager : AuthManagerBase<FirebaseAuthManager>
                 var ex = task.Exception.InnerExceptions[0] as FirebaseException;
                 if (ex.ErrorCode == (int)AuthError.CredentialAlreadyInUse || ex.ErrorCode == (int)AuthError.EmailAlreadyInUse)
                 {
-                    SignIn(fc);
+                    SignIn(emailCredential);
                     return;
                 }
                 Log("CreateUserWithEmailAndPasswordAsync encountered an error: " + task.Exception);
@@ -91,7 +91,7 @@ public class FirebaseAuthManager : AuthManagerBase<FirebaseAuthManager>
 
             // User has already been created.
             // and we need to re-login
-            SignIn(fc);
+            SignIn(emailCredential);
         });
     }
 

@@ -387,8 +387,8 @@ public class FirebaseUsersManager : Singleton<FirebaseUsersManager>
         List<FirebaseUsersManager.LeaderboardItem> items = new List<FirebaseUsersManager.LeaderboardItem>();
         foreach (DataSnapshot child in snapshot.Children)
         {
-            FirebaseUsersManager.LeaderboardItem firebaseUser = new FirebaseUsersManager.LeaderboardItem(child.Key, child.Value as Dictionary<string, object>);
-            items.Add(firebaseUser);
+            FirebaseUsersManager.LeaderboardItem item = new FirebaseUsersManager.LeaderboardItem(child.Key, child.Value as Dictionary<string, object>);
+            items.Add(item);
         }
         return items;
     }

@@ -27,8 +27,8 @@ public class HeightMapGenerator : ScriptableObject, ISerializationCallbackReceiv
         public int CompareTo(HeightMap other)
         {
             int thisNumber, otherNumber = 0;
-            bool yes = int.TryParse(Regex.Match(level, @"\d+").Value, out thisNumber) && int.TryParse(Regex.Match(other.level, @"\d+").Value, out otherNumber);
-            return yes && thisNumber != otherNumber ? thisNumber.CompareTo(otherNumber) : level.CompareTo(other.level);
+            bool bothNumbered = int.TryParse(Regex.Match(level, @"\d+").Value, out thisNumber) && int.TryParse(Regex.Match(other.level, @"\d+").Value, out otherNumber);
+            return bothNumbered && thisNumber != otherNumber ? thisNumber.CompareTo(otherNumber) : level.CompareTo(other.level);
         }
     }
 

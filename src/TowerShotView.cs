@@ -141,14 +141,14 @@ public partial class TowerShotView : MonoBehaviour
         if (spawn != null)
             spawn.SetShotPoints(new List<Transform>(_pivots), ViewIndex);
 
-        var view = GetViewPrefab(level);
-        if (view == null)
+        var viewPrefab = GetViewPrefab(level);
+        if (viewPrefab == null)
             yield break;
 
         _views = new Transform[_pivots.Length];
         for (int i = 0; i < _pivots.Length; i++)
         {
-            var viewRef = Instantiate(view, _pivots[i]).transform;
+            var viewRef = Instantiate(viewPrefab, _pivots[i]).transform;
             viewRef.ResetLocal();
             var particleDuration = viewRef.GetComponent<ParticlesDuration>();
             viewRef.gameObject.SetActive(false);
