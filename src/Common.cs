@@ -325,9 +325,7 @@ public partial class DebugBattleInitEditor : MonoBehaviour
             return;
         }
 
-        int l = level;
-        int d = difficulty;
-        BattleManager.currentLevel = new LevelDescriptor(l, "Level", d, 1);
+        BattleManager.currentLevel = new LevelDescriptor(level, "Level", difficulty, 1);
         Debug.Log("DEBUG: BATTLE LEVEL: " + BattleManager.currentLevel);
 
         foreach (var prefab in initPrefabs)

@@ -224,7 +224,7 @@ public class FirebaseUsersManager : Singleton<FirebaseUsersManager>
             {
                 if (task.IsFaulted)
                     return;
-                DataSnapshot snapshot = task.Result as DataSnapshot;
+                DataSnapshot snapshot = task.Result;
                 CurrentLeaderboardItem = new LeaderboardItem(FirebaseAuthManager.Instance.user.UserId, FirebaseAuthManager.Instance.user.DisplayName, int.Parse(snapshot.Value.ToString()) + 1, true);
                 if (nearUsersReference != null)
                     nearUsersReference.ValueChanged -= HandleLeaderboardNearUsersChanged;

@@ -17,7 +17,7 @@ public class SimpleAuthAgent : SocialAuthAgent
             if (success)
             {
                 State = AuthState.Authorized;
-                Debug.LogFormat(Name + ": user {0}, {1}", ((IUserProfile)Social.localUser).userName, ((IUserProfile)Social.localUser).id);
+                Debug.LogFormat(Name + ": user {0}, {1}", Social.localUser.userName, Social.localUser.id);
             }
             else
             {
@@ -33,7 +33,7 @@ public class SimpleAuthAgent : SocialAuthAgent
             return null;
         }
         return new Credential(
-            FirebaseConstants.EmailFromID(((IUserProfile)Social.localUser).id),
-            FirebaseConstants.PasswordFromID(((IUserProfile)Social.localUser).id));
+            FirebaseConstants.EmailFromID(Social.localUser.id),
+            FirebaseConstants.PasswordFromID(Social.localUser.id));
     }
 }
