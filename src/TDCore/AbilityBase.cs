@@ -19,7 +19,7 @@ namespace TDCore
             _owner = value;
             if (Owner && Owner.transform != transform.parent)
                 transform.SetParent(Owner.transform, true);
-            SetDirtyBit(1);
+            SetDirtyBit(syncBitOwner);
         } }
 
 		protected virtual void Awake()

@@ -57,7 +57,7 @@ namespace TDCore
 			position += randomSpawn;
 
 			NavMeshHit navHit;
-			if (useNavigation && NavMesh.SamplePosition(position, out navHit, 10000, -1)) //areaMask
+			if (useNavigation && NavMesh.SamplePosition(position, out navHit, 10000, NavMesh.AllAreas)) //areaMask
 				position = navHit.position;
 
 			return position;

@@ -61,7 +61,7 @@ namespace TDCore
 				position = randomSpawnCenter + randomSpawn;
 
 				NavMeshHit navHit;
-				if (useNavigation && NavMesh.SamplePosition(position, out navHit, sight.Radius, -1)) //areaMask
+				if (useNavigation && NavMesh.SamplePosition(position, out navHit, sight.Radius, NavMesh.AllAreas)) //areaMask
 					position = navHit.position;
 
 				if (!IsOtherNear(position))
