@@ -48,7 +48,7 @@ namespace TDCore
 		{
 			if (effectPrefab != null)
 			{
-				GameObject effObj = (GameObject)Instantiate(effectPrefab, transform, false);
+				GameObject effObj = Instantiate(effectPrefab, transform, false);
 				FadingParticles fp = effObj.GetComponentInChildren<FadingParticles>();
 				if (fp != null)
 				{
