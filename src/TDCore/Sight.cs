@@ -55,13 +55,13 @@ namespace TDCore
             get { return inspirationFactor; }
             set
             {
-                const float one = 1f;
-                if (value != one && inspirationFactor == one)
+                const float noInspiration = 1f;
+                if (value != noInspiration && inspirationFactor == noInspiration)
                 {
                     OnInspirationChanged.Invoke(true);
                 }
 
-                if (value == one && inspirationFactor != one)
+                if (value == noInspiration && inspirationFactor != noInspiration)
                 {
                     OnInspirationChanged.Invoke(false);
                 }
@@ -194,11 +194,11 @@ namespace TDCore
 
             if (sightChangedEvent)
             {
-                var sideMinus = after.Except(before).ToList();
-                var sidePlus = before.Except(after).ToList();
-                if (sideMinus.Count > 0 || sidePlus.Count > 0)
+                var added = after.Except(before).ToList();
+                var removed = before.Except(after).ToList();
+                if (added.Count > 0 || removed.Count > 0)
                 {
-                    OnSightChanged.Invoke(sideMinus, sidePlus);
+                    OnSightChanged.Invoke(added, removed);
                 }
             }
 
