@@ -128,9 +128,9 @@ namespace TDCore
 
 		public bool Add(ISavable savable)
 		{
-			foreach (var b in savables)
+			foreach (var entry in savables)
 			{
-				if (savable.SaveId == b.Value.SaveId)
+				if (savable.SaveId == entry.Value.SaveId)
 				{
 					return false;
 				}

@@ -46,20 +46,20 @@ namespace TDCore
                 var point = spawnPoints[Random.Range(0, spawnPoints.Length)];
                 // Creates either a root object at the point's position with the prefab's own
                 // rotation, or a child of the point that keeps the prefab's local transform.
-                GameObject obj = useOnlySpawnPointsPosition ?
+                GameObject unit = useOnlySpawnPointsPosition ?
                     Instantiate(prefab, point.transform.position, prefab.transform.rotation)
                     : Instantiate(prefab, point, false);
                 if (handleByBattleManager && BattleManager.Instance)
                 {
-                    BattleManager.Instance.ProcessUnitSpawn(obj, (BattleManager.TeamId)transform.tag, true);
+                    BattleManager.Instance.ProcessUnitSpawn(unit, (BattleManager.TeamId)transform.tag, true);
                 }
 
-                var move = obj.GetComponent<Move>();
+                var move = unit.GetComponent<Move>();
                 if (autoSetPath && move != null && PathsContainer.Instances.Values.Count > 0)
                 {
                     foreach (var pathsContainer in PathsContainer.Instances.Values)
                     {
-                        var closestPath = pathsContainer.GetNearestPath(obj.transform.position);
+                        var closestPath = pathsContainer.GetNearestPath(unit.transform.position);
                         if (closestPath != null)
                         {
                             move.FollowPath(closestPath, true);

@@ -123,13 +123,13 @@ namespace TDCore
             {
                 foreach (var path in container)
                 {
-                    var gameObj = Instantiate(buttonPrefab, transform);
-                    var btn = gameObj.GetComponent<Button>();
+                    var buttonObject = Instantiate(buttonPrefab, transform);
+                    var btn = buttonObject.GetComponent<Button>();
                     if (btn != null)
                     {
                         btn.onClick.AddListener(ForceStartWave);
                     }
-                    var rectTransform = gameObj.GetComponent<RectTransform>();
+                    var rectTransform = buttonObject.GetComponent<RectTransform>();
                     // Each button tracks the first point of its path.
                     positions[rectTransform] = path[0];
                 }
