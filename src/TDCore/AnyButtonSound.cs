@@ -25,8 +25,8 @@ namespace TDCore
             if (eventSys == null || !eventSys.IsPointerOverGameObject(pointerId))
                 return;
 
-            GameObject selied = eventSys.currentSelectedGameObject;
-            if (selied == null || selied.GetComponent<Button>() == null && selied.GetComponent<Toggle>() == null)
+            GameObject selected = eventSys.currentSelectedGameObject;
+            if (selected == null || selected.GetComponent<Button>() == null && selected.GetComponent<Toggle>() == null)
                 return;
 
             AudioController controller = AudioController.Instance;

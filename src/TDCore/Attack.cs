@@ -211,16 +211,16 @@ namespace TDCore
       if (damage == null)
         return 0f;
 
-      float attackSpeed = AttackPeriod * AttacksPerBurst + ReloadDelay;
-      float damagePerSecond = damage.Continuous ? damage.damage * AttackPeriod * AttacksPerBurst : damage.damage * AttacksPerBurst;
+      float cycleDuration = AttackPeriod * AttacksPerBurst + ReloadDelay;
+      float damagePerCycle = damage.Continuous ? damage.damage * AttackPeriod * AttacksPerBurst : damage.damage * AttacksPerBurst;
       if(level >= 0)
       {
         AttackUpgrade gradeProperties = GetUpgrade(level);
         float damageNext = damage.GetUpgrade(level);
-        attackSpeed = gradeProperties.attackPeriod * gradeProperties.attacksPerBurst + gradeProperties.reloadDelay;
-        damagePerSecond = damage.Continuous ? damageNext * gradeProperties.attackPeriod * gradeProperties.attacksPerBurst : damageNext * gradeProperties.attacksPerBurst;
+        cycleDuration = gradeProperties.attackPeriod * gradeProperties.attacksPerBurst + gradeProperties.reloadDelay;
+        damagePerCycle = damage.Continuous ? damageNext * gradeProperties.attackPeriod * gradeProperties.attacksPerBurst : damageNext * gradeProperties.attacksPerBurst;
       }
-      return damagePerSecond / attackSpeed;
+      return damagePerCycle / cycleDuration;
     }
 
     [ContextMenu("attack on")]

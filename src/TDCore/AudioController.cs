@@ -151,9 +151,9 @@ namespace TDCore
             {
                 isFinalizing = true;
                 
-                float timeRemind = source.isPlaying ? source.clip.length - source.time : 0;
-                if (timeRemind > Time.deltaTime)
-                    yield return new WaitForSecondsRealtime(timeRemind);
+                float timeRemaining = source.isPlaying ? source.clip.length - source.time : 0;
+                if (timeRemaining > Time.deltaTime)
+                    yield return new WaitForSecondsRealtime(timeRemaining);
                 
                 CleanUp();
             }

@@ -9,15 +9,15 @@ namespace TDCore
             if (baseIcon == null || PathsContainer.Instances.Count == 0)
                 return;
             
-            foreach (var ln in PathsContainer.Instances.Values)
+            foreach (var container in PathsContainer.Instances.Values)
             {
-                foreach (var path in ln)
+                foreach (var path in container)
                 {
                     if (!path.ShowBaseIcon)
                         continue;
 
-                    GameObject obj = Instantiate(baseIcon, transform, false);
-                    obj.transform.position = path.GetBaseIconPosition();
+                    GameObject icon = Instantiate(baseIcon, transform, false);
+                    icon.transform.position = path.GetBaseIconPosition();
                 }
             }
         }

@@ -51,25 +51,25 @@ namespace TDCore
         //Query if this class is ready to be used
         public bool CanUse(string buffID)
         {
-            var index = Find(buffID);
-            if (index == null)
+            var boost = Find(buffID);
+            if (boost == null)
             {
                 return false;
             }
 
-            return index.BoostCanUse;
+            return boost.BoostCanUse;
         }
 
         //Create a boost instance and return its reference
         private IBoost Create(string buffID)
         {
-            var index = Find(buffID);
-            if (index == null)
+            var boost = Find(buffID);
+            if (boost == null)
             {
                 return null;
             }
 
-            var go = Instantiate(index.gameObject);
+            var go = Instantiate(boost.gameObject);
             _currentActive = go.GetComponent<IBoost>();
             return _currentActive;
         }
@@ -77,13 +77,13 @@ namespace TDCore
         //Create and initialize boost configuration
         public IBoost Init(string buffID)
         {
-            var index = Find(buffID);
-            if (index == null)
+            var boost = Find(buffID);
+            if (boost == null)
             {
                 return null;
             }
 
-            if (!index.BoostCanUse)
+            if (!boost.BoostCanUse)
             {
                 return null;
             }
@@ -146,8 +146,8 @@ namespace TDCore
                 return true;
             }
 
-            var index = go.GetComponent<IBoost>();
-            if (index != null)
+            var boost = go.GetComponent<IBoost>();
+            if (boost != null)
             {
                 return false;
             }

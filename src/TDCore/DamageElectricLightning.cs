@@ -52,14 +52,14 @@ namespace TDCore {
 				return;
 			}
 			var enemies = BattleManager.Instance.GetTeam(transform.parent.tag);
-			var cur = transform.parent.gameObject;
+			var currentTarget = transform.parent.gameObject;
 			float minDistSqr = float.MaxValue;
 			GameObject nearestEnemy = null;
 			foreach (var enemy in enemies) {
-				if (enemy != cur) {
-					var sqr = (transform.position - enemy.transform.position).sqrMagnitude;
-					if (sqr < minDistSqr) {
-						minDistSqr = sqr;
+				if (enemy != currentTarget) {
+					var distSqr = (transform.position - enemy.transform.position).sqrMagnitude;
+					if (distSqr < minDistSqr) {
+						minDistSqr = distSqr;
 						nearestEnemy = enemy;
 					}
 				}
