@@ -143,8 +143,7 @@ namespace TDCore {
         private int _unusedTeamId = 0;
         public TeamId UnusedTeam {
             get {
-                TeamId next = new TeamId(_unusedTeamId++);
-                return next;
+                return new TeamId(_unusedTeamId++);
             }
         }
         public static LevelDescriptor currentLevel;

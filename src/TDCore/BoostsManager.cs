@@ -44,8 +44,7 @@ namespace TDCore
         //A reference to a class that fits a given ID
         public IBoost Find(string buffID)
         {
-            var retVal = _boosts.Find(b => string.Equals(b.BoostID, buffID));
-            return retVal;
+            return _boosts.Find(b => string.Equals(b.BoostID, buffID));
         }
 
         //Query if this class is ready to be used

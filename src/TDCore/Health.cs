@@ -62,7 +62,7 @@ namespace TDCore
 			}
 			public void RemoveArmor(List<Armor> armorsList)
 			{
-				armors.RemoveAll(a => armorsList.Contains(a) == true);
+				armors.RemoveAll(a => armorsList.Contains(a));
 			}
 
 			public void OnBeforeSerialize()

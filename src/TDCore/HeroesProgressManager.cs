@@ -233,7 +233,7 @@ namespace TDCore
             float a = expForNextLevel;
             float b = 2 * expForFirstLevel - expForNextLevel;
             float c = -2 * exp;
-            float d = Mathf.Sqrt((float)(b * b - 4 * a * c));
+            float d = Mathf.Sqrt(b * b - 4 * a * c);
 
             return Mathf.FloorToInt((-b + d) / (2 * a));
         }
