@@ -10,7 +10,7 @@ namespace TDCore {
 		public float lightningDamage = 1;
 
 		protected override bool Execute(Health unitHealth) {
-			Transform lightningTransform = unitHealth.transform.Find("Lightning");
+			Transform lightningTransform = unitHealth.transform.Find(DamageElectricLightning.objectName);
 			DamageElectricLightning lightning = lightningTransform == null
 				? Instantiate(lightningPrefab, unitHealth.transform)
 				: lightningTransform.GetComponent<DamageElectricLightning>();

@@ -7,7 +7,7 @@ namespace TDCore {
 		public float flameDuration = 1;
 
 		protected override bool Execute(Health unitHealth) {
-			Transform flameTransform = unitHealth.transform.Find("Flame");
+			Transform flameTransform = unitHealth.transform.Find(DamageFireFlame.objectName);
 			DamageFireFlame flame = flameTransform == null
 				? Instantiate(flamePrefab, unitHealth.transform)
 				: flameTransform.GetComponent<DamageFireFlame>();
