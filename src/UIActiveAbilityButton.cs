@@ -15,16 +15,16 @@ public class UIActiveAbilityButton : UICooldownButton
         if (NullableSingleton<Infos>.Instance == null)
             return;
 
-        AbilitiesInfo.AbilityInfo ability = NullableSingleton<Infos>.Instance.abilitiesInfo[abilityName];
-        AbilityActive ab = ability.prefab as AbilityActive;
+        AbilitiesInfo.AbilityInfo abilityInfo = NullableSingleton<Infos>.Instance.abilitiesInfo[abilityName];
+        AbilityActive activeAbility = abilityInfo.prefab as AbilityActive;
 
-        if (ab == null)
+        if (activeAbility == null)
             return;
 
-        cooldown = ab.cooldown;
+        cooldown = activeAbility.cooldown;
 
         if (icon)
-            icon.sprite = ability.icon;
+            icon.sprite = abilityInfo.icon;
 
 		CloneInteractable();
     }

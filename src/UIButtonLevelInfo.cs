@@ -80,8 +80,8 @@ public class UIButtonLevelInfo : MonoBehaviour
         
         if (LevelNumber <= 0)
         {
-            string num = System.Text.RegularExpressions.Regex.Match(name, @"\d+").Value;
-            int.TryParse(num, out level.Number);
+            string digits = System.Text.RegularExpressions.Regex.Match(name, @"\d+").Value;
+            int.TryParse(digits, out level.Number);
         }
         
         LevelNumber = LevelNumber;

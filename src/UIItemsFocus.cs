@@ -85,8 +85,8 @@ public partial class UIItemsFocus : MonoBehaviour
             return;
         }
 
-        var tp = e.startHitObject.transform.GetComponent<TowerPlace>();
-        if (tp == null)
+        var towerPlace = e.startHitObject.transform.GetComponent<TowerPlace>();
+        if (towerPlace == null)
         {
             return;
         }
@@ -94,7 +94,7 @@ public partial class UIItemsFocus : MonoBehaviour
         _timeToActivate = Time.time + waitTime;
         if (removeTouchedOnce)
         {
-            _towerPlaces.Remove(tp);
+            _towerPlaces.Remove(towerPlace);
         }
         DespawnFocuses();
     }
@@ -163,12 +163,12 @@ public partial class UIItemsFocus : MonoBehaviour
 
     private bool CanBuildSmth()
     {
-        var towersInfoManager = Singleton<TowersProgressManager>.Instance;
-        if (BattleResourcesManager.Instance == null || towersInfoManager == null)
+        var towersProgressManager = Singleton<TowersProgressManager>.Instance;
+        if (BattleResourcesManager.Instance == null || towersProgressManager == null)
         {
             return false;
         }
-        return towersInfoManager.GetAvailableTowersInfo().Any(t => t.upgrades.Length > 0 && BattleResourcesManager.Instance.CanPay(t.upgrades[0].buildingCost));
+        return towersProgressManager.GetAvailableTowersInfo().Any(t => t.upgrades.Length > 0 && BattleResourcesManager.Instance.CanPay(t.upgrades[0].buildingCost));
     }
 
     private void CreateFocus(Transform target, Vector3 offset)
@@ -179,10 +179,10 @@ public partial class UIItemsFocus : MonoBehaviour
         }
         GameObject go = Instantiate(_prefabTowerFocus, transform);
         var rt = go.GetComponent<RectTransform>();
-        var rtft = go.GetComponent<RectTransformFollowTransform>();
+        var followTransform = go.GetComponent<RectTransformFollowTransform>();
         rt.Rotate(0, 0, Random.Range(-180, 180), Space.World);
-        rtft.target = target;
-        rtft.targetOffset = offset;
+        followTransform.target = target;
+        followTransform.targetOffset = offset;
         var towerFocus = go.GetComponent<Animator>();
         ChangeFocus(towerFocus, true);
         StartCoroutine(DelayedChangeFocus(towerFocus, false, focusTime - 1));
@@ -210,14 +210,14 @@ public partial class UIItemsFocus : MonoBehaviour
         yield return null;
     }
 
-    void ChangeFocus(Animator focusAnimator, bool val)
+    void ChangeFocus(Animator focusAnimator, bool active)
     {
         if (focusAnimator == null)
         {
             return;
         }
-        focusAnimator.SetBool(_activateHash, val);
-        if (!val)
+        focusAnimator.SetBool(_activateHash, active);
+        if (!active)
         {
             _towerFocuses.Remove(focusAnimator);
             Destroy(focusAnimator.gameObject, 1);
@@ -228,9 +228,9 @@ public partial class UIItemsFocus : MonoBehaviour
         }
     }
 
-    IEnumerator DelayedChangeFocus(Animator focusAnimator, bool val, float time)
+    IEnumerator DelayedChangeFocus(Animator focusAnimator, bool active, float time)
     {
         yield return new WaitForSeconds(time);
-        ChangeFocus(focusAnimator, val);
+        ChangeFocus(focusAnimator, active);
     }
 }

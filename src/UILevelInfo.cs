@@ -133,14 +133,14 @@ public class UILevelInfo : MonoBehaviour
                     }
                 }
 
-                foreach (var toTransform in toDestroy)
+                foreach (var child in toDestroy)
                 {
-                    Destroy(toTransform.gameObject);
+                    Destroy(child.gameObject);
                 }
-                foreach (var ab in hero.abilities)
+                foreach (var ability in hero.abilities)
                 {
-                    AbilitiesInfo.AbilityInfo abilityInfo = NullableSingleton<Infos>.Instance.abilitiesInfo[ab];
-                    if (ab is AbilityActive || ab is AbilityPassive)
+                    AbilitiesInfo.AbilityInfo abilityInfo = NullableSingleton<Infos>.Instance.abilitiesInfo[ability];
+                    if (ability is AbilityActive || ability is AbilityPassive)
                     {
                         UIHeroAbilityDescription desc =
                             Instantiate(_abilityDescriptionPrefab, _abilitiesDescriptionPivot);
@@ -166,12 +166,12 @@ public class UILevelInfo : MonoBehaviour
         {
             return;
         }
-        var res = LevelsInfo.GetLevelReward(_level, BattleManager.Outcome.Win, GameResource.Id.Soft);
+        var reward = LevelsInfo.GetLevelReward(_level, BattleManager.Outcome.Win, GameResource.Id.Soft);
         if (VIPManager.Instance)
         {
-            res.amount = Mathf.RoundToInt(res.amount * VIPManager.RewardRatio);
+            reward.amount = Mathf.RoundToInt(reward.amount * VIPManager.RewardRatio);
         }
-        _labelReward.text = res.amount.ToString();
+        _labelReward.text = reward.amount.ToString();
     }
 
     public void ChangeDifficulty(int difficulty)
