@@ -45,7 +45,7 @@ public class UIButtonRestorePurchases : MonoBehaviour
     {
         if (Singleton<UIMessageBoxManager>.Instance)
         {
-            if (success == true)
+            if (success)
                 Singleton<UIMessageBoxManager>.Instance.BuildPurchaseRestored();
             else
                 Singleton<UIMessageBoxManager>.Instance.BuildPurchaseFailed();

@@ -92,7 +92,7 @@ public class UIHero : MonoBehaviour
             if (levelOffset == 0)
             {
                 heroExperienceSlider.AddTween(new RangeFloat(currentProgress.CurrentLevelProgress, newProgress.CurrentLevelProgress));
-                force = currentProgress.badges == newProgress.badges ? false : true;
+                force = currentProgress.badges != newProgress.badges;
             }
             else
             {

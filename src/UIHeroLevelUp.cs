@@ -14,14 +14,14 @@ public class UIHeroLevelUp : MonoBehaviour
 
     void OnEnable()
     {
-		if ((bool)Singleton<TDCore.HeroesProgressManager>.Instance) {
+		if (Singleton<TDCore.HeroesProgressManager>.Instance) {
 			gameObject.SetActive(!Singleton<TDCore.HeroesProgressManager>.Instance.IsMaxLevelAchieved(UIHeroRoom.currentIndex));
 		}
     }
 
     void Start()
     {
-		if ((bool)Singleton<TDCore.HeroesProgressManager>.Instance) {
+		if (Singleton<TDCore.HeroesProgressManager>.Instance) {
 			Singleton<TDCore.HeroesProgressManager>.Instance.OnHeroProgressChanged.AddListener((i, p) => UpdatePrice());
 			TDCore.HeroesProgressManager.OnHeroChosen.AddListener(i => UpdatePrice());
 
