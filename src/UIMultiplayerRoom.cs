@@ -27,10 +27,10 @@ public partial class UIMultiplayerRoom : MonoBehaviour {
 		if (guiEvents) {
 			guiEvents.OnToggleMultiplayerRoom.AddListener(OnToggle);
 
-			var autoHide = !Application.isEditor 
+			var autoShow = !Application.isEditor 
 				&& Singleton<SceneLoader>.Instance != null
 				&& Singleton<SceneLoader>.Instance.PreviousScene == "LevelPVP";
-			guiEvents.OnToggleMultiplayerRoom.Invoke(autoHide);
+			guiEvents.OnToggleMultiplayerRoom.Invoke(autoShow);
 		}
 		
 		if (Singleton<FirebaseAuthManager>.Instance != null) {
